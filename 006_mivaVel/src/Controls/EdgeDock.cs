@@ -1,0 +1,13 @@
+namespace mivaVel.Controls
+{
+    /// <summary>
+    /// Table edges for docking, listed counter-clockwise from the left.
+    /// </summary>
+    public enum EdgeDock
+    {
+        LeftEdge,
+        BottomEdge,
+        RightEdge,
+        TopEdge,
+    }
+}

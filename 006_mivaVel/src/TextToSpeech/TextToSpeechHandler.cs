@@ -1,0 +1,9 @@
+using mivaVel.Table;
+using mivaVel.Table.Utilities;
+
+namespace mivaVel.TextToSpeech
+{
+    public class TextToSpeechHandler 
+    {
+    }
+}

@@ -1,0 +1,65 @@
+using System;
+using System.Diagnostics;
+using System.Windows;
+using System.Windows.Controls;
+using mivaVel.Table.Utilities;
+using System.Windows.Threading;
+using System.Windows.Browser;
+
+namespace HotSpaces
+{
+    public partial class App : Application
+    {
+
+        public App()
+        {
+            this.Startup += this.Application_Startup;
+            this.Exit += this.Application_Exit;
+            this.UnhandledException += this.Application_UnhandledException;
+
+            InitializeComponent();
+        }
+
+        private void Application_Startup( object sender, StartupEventArgs e )
+        {
+            // Display parameters must be set before Main builds the preview container.
+            Display.SetInitParams( e.InitParams );
+            this.RootVisual = new Main();
+        }
+
+        private void Application_Exit( object sender, EventArgs e )
+        {
+        }
+
+        private void Application_UnhandledException( object sender, ApplicationUnhandledExceptionEventArgs e )
+        {
+            // If the app is running outside of the debugger then report the exception using
+            // the browser's exception mechanism. On IE this will display it a yellow alert 
+            // icon in the status bar and Firefox will display a script error.
+            if ( !Debugger.IsAttached )
+            {
+
+                // NOTE: This will allow the application to continue running after an exception has been thrown
+                // but not handled. 
+                e.Handled = true;
+                Deployment.Current.Dispatcher.BeginInvoke( delegate { ReportErrorToDOM( e ); } );
+            }
+        }
+
+        private void ReportErrorToDOM( ApplicationUnhandledExceptionEventArgs e )
+        {
+            try
+            {
+                string errorMsg = e.ExceptionObject.Message + e.ExceptionObject.StackTrace;
+                // Double quotes and line breaks are replaced so the message fits inside the quoted
+                // JavaScript string literal.
+                errorMsg = errorMsg.Replace( '"', '\'' ).Replace( "\r\n", @"\n" );
+
+                System.Windows.Browser.HtmlPage.Window.Eval( "throw new Error(\"Unhandled Error in Silverlight Application " + errorMsg + "\");" );
+            }
+            catch ( Exception )
+            {
+            }
+        }
+    }
+}

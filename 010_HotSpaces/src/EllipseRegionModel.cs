@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Ink;
+using System.Windows.Media.Animation;
+using System.Xml.Linq;
+
+namespace HotSpaces
+{
+    /// <summary>
+    /// Ellipse target region given by its top-left X, Y and width, height.
+    /// </summary>
+    public class EllipseRegionModel : IRegionModel
+    {
+        private const string REGION_ID = "regionID";
+
+        private const string X = "X";
+        private const string Y = "Y";
+        private const string WIDTH = "width";
+        private const string HEIGHT = "height";
+
+        private string m_ID;
+        public string ID { get { return m_ID; } }
+
+        private List<LabelModel> m_LabelModels;
+        public List<LabelModel> LabelModels { get { return m_LabelModels; } }
+
+        private Point m_Position;
+        public Point Position { get { return m_Position; } }
+
+        private Size m_Size;
+        public Size Size { get { return m_Size; } }
+
+        public EllipseRegionModel()
+        {
+            m_LabelModels = new List<LabelModel>();
+        }
+
+        public bool Deserialize( XElement root )
+        {
+            XAttribute id = root.Attribute( REGION_ID );
+            // Any missing attribute fails the region, which fails the whole question.
+            if ( id == null )
+                return false;
+
+            m_ID = id.Value;
+
+            XAttribute x = root.Attribute( X );
+            XAttribute y = root.Attribute( Y );
+            XAttribute width = root.Attribute( WIDTH );
+            XAttribute height = root.Attribute( HEIGHT );
+
+            if ( x == null || y == null || width == null || height == null )
+                return false;
+
+            // Double.Parse uses the current culture, so decimal separators depend on the machine.
+            m_Position = new Point( Double.Parse( x.Value ), Double.Parse( y.Value ) );
+            m_Size = new Size( Double.Parse( width.Value ), Double.Parse( height.Value ) );
+
+            return true;
+        }
+    }
+}
