@@ -339,7 +339,7 @@ namespace Addition
             if (m_ReadOutQuestion)
             {
                 string answerString = m_QuestionControl.GetAnswerString(answer);
-				TableManager.PlayAudio(AudioMode.TextToSpeech, answerString);
+				TableManager.PlayAudio(AudioMode.Speak, answerString);
             }
 
             if (answer == m_MathEquation.Answer)

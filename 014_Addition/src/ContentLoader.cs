@@ -118,7 +118,7 @@ namespace Addition
         /// </summary>
         public ContentLoader(XDocument root)
         {
-            m_InstructionsAudioMode = AudioMode.OFF;
+            m_InstructionsAudioMode = AudioMode.None;
             m_ActivityType = ActivityType.Fingers;
             m_DenominationModels = new List<DenominationModel>();
             m_ReadOutQuestion = false;

@@ -6,25 +6,23 @@ namespace System.Windows.Controls.Primitives
 {
     public abstract class ButtonBase : ContentControl
     {
-        bool pressed;
-
         public event RoutedEventHandler Click;
-        public bool IsPressed { get { return pressed; } }
+        public bool IsPressed { get; protected set; }
 
         protected virtual void OnClick() { Click?.Invoke(this, new RoutedEventArgs { OriginalSource = this }); }
 
         internal override void OnMouseDownCore(MouseButtonEventArgs e)
         {
             if (!IsEnabled) return;
-            pressed = true;
+            IsPressed = true;
             CaptureMouse();
             e.Handled = true;
         }
 
         internal override void OnMouseUpCore(MouseButtonEventArgs e)
         {
-            if (!pressed) return;
-            pressed = false;
+            if (!IsPressed) return;
+            IsPressed = false;
             ReleaseMouseCapture();
             e.Handled = true;
             Point p = e.GetPosition(this);

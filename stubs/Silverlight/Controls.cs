@@ -369,6 +369,7 @@ namespace System.Windows.Controls
         public static readonly DependencyProperty FontWeightProperty = DependencyProperty.Framework("FontWeight", typeof(FontWeight), typeof(TextBlock), FontWeights.Normal);
         public static readonly DependencyProperty ForegroundProperty = DependencyProperty.Framework("Foreground", typeof(Brush), typeof(TextBlock), new SolidColorBrush(Colors.Black), LayoutEffect.Render);
         public static readonly DependencyProperty TextAlignmentProperty = DependencyProperty.Framework("TextAlignment", typeof(TextAlignment), typeof(TextBlock), TextAlignment.Left, LayoutEffect.Render);
+        public static readonly DependencyProperty PaddingProperty = DependencyProperty.Framework("Padding", typeof(Thickness), typeof(TextBlock), new Thickness());
         public static readonly DependencyProperty TextWrappingProperty = DependencyProperty.Framework("TextWrapping", typeof(TextWrapping), typeof(TextBlock), TextWrapping.NoWrap);
 
         public string Text { get { return (string)GetValue(TextProperty); } set { SetValue(TextProperty, value ?? ""); } }
@@ -377,6 +378,7 @@ namespace System.Windows.Controls
         public FontWeight FontWeight { get { return (FontWeight)GetValue(FontWeightProperty); } set { SetValue(FontWeightProperty, value); } }
         public Brush Foreground { get { return (Brush)GetValue(ForegroundProperty); } set { SetValue(ForegroundProperty, value); } }
         public TextAlignment TextAlignment { get { return (TextAlignment)GetValue(TextAlignmentProperty); } set { SetValue(TextAlignmentProperty, value); } }
+        public Thickness Padding { get { return (Thickness)GetValue(PaddingProperty); } set { SetValue(PaddingProperty, value); } }
         public TextWrapping TextWrapping { get { return (TextWrapping)GetValue(TextWrappingProperty); } set { SetValue(TextWrappingProperty, value); } }
 
         /// <summary>Text is measured as if each character were half the font size wide and a line 1.2 font sizes high.</summary>
@@ -391,7 +393,8 @@ namespace System.Windows.Controls
                 count = lines.Sum(l => Math.Max(1, (int)Math.Ceiling(l.Length * charWidth / availableSize.Width)));
                 width = Math.Min(width, availableSize.Width);
             }
-            return new Size(width, count * lineHeight);
+            Thickness p = Padding;
+            return new Size(width + p.Left + p.Right, count * lineHeight + p.Top + p.Bottom);
         }
 
         internal override bool HitTestCore(Point local) { return InBounds(local); }

@@ -69,8 +69,12 @@ namespace System.Windows.Media.Imaging
         }
     }
 
+    public enum BitmapCreateOptions { None, DelayCreation, IgnoreImageCache }
+
     public sealed class BitmapImage : BitmapSource
     {
+        public BitmapCreateOptions CreateOptions { get; set; }
+
         Uri uriSource;
 
         public BitmapImage() { }

@@ -34,6 +34,8 @@ namespace System.Windows.Controls
         public bool IsMuted { get; set; }
         public double Volume { get { return (double)GetValue(VolumeProperty); } set { SetValue(VolumeProperty, value); } }
         public Stretch Stretch { get; set; }
+        public int NaturalVideoWidth { get { return 0; } }
+        public int NaturalVideoHeight { get { return 0; } }
         public MediaElementState CurrentState { get { return state; } }
         public Duration NaturalDuration { get { return length.HasValue ? new Duration(length.Value) : Duration.Automatic; } }
 

@@ -117,6 +117,10 @@ namespace System.Windows
         public TimeSpan TimeSpan { get { return span ?? TimeSpan.Zero; } }
         public static Duration Automatic { get { return new Duration(); } }
         public static implicit operator Duration(TimeSpan timeSpan) { return new Duration(timeSpan); }
+        public static bool operator ==(Duration a, Duration b) { return a.span == b.span; }
+        public static bool operator !=(Duration a, Duration b) { return !(a == b); }
+        public override bool Equals(object o) { return o is Duration d && d == this; }
+        public override int GetHashCode() { return span.GetHashCode(); }
     }
 
     public enum Visibility { Visible, Collapsed }

@@ -426,7 +426,7 @@ namespace NarrowItDown
                         //Revealing SecretCard
                         mBoard.RemoveBankWords();
                         string resultSpeak = TableManager.GetLocalizedString("Secret Card - Play Again");
-                        TableManager.PlayInstruction(resultSpeak, AudioMode.Text, resultSpeak);
+                        TableManager.PlayInstruction(resultSpeak, AudioMode.Speak, resultSpeak);
                         GameLost();
                     }
                     else

@@ -13,10 +13,9 @@ using mivaVel.Extensions;
 using mivaVel.Resources;
 using System.Windows.Controls.Primitives;
 using System.Net.NetworkInformation;
-using mivaVel.Devices;
+using mivaVel.Input;
 using System.Xml.Serialization;
 using mivaVel.Preview;
-using mivaVel.MultitouchController;
 using WaveMSS;
 using mivaVel.Table;
 

@@ -309,7 +309,7 @@ namespace mivaVel.Controls
 
                 switch(state)
                 {
-                case CornerDockState.Default:
+                case CornerDockState.CornerDockOpen:
                     m_remainingClicks--;
                     // ClickComplete is raised before Reset, so handlers see RemainingClicks at
                     // zero or below and the button still in its current corner.
@@ -329,8 +329,8 @@ namespace mivaVel.Controls
                     }
                     break;
 
-                // Taps while the dock state is Opened do not count toward the sequence.
-                case CornerDockState.Opened:
+                // Taps while the dock reads closed (sliding between corners) do not count toward the sequence.
+                case CornerDockState.CornerDockClosed:
                     break;
                 }
             }

@@ -193,7 +193,7 @@ namespace mivaVel.Controls
             // then marshalled back through the dispatcher, because MediaElement may only be
             // touched on the UI thread.
             Action act = _ResetSleep;
-            act.BeginInvoke(null, null);
+            System.Threading.Tasks.Task.Run(act);
         }
 
         private void _ResetSleep()

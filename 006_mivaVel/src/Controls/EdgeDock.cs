@@ -9,5 +9,9 @@ namespace mivaVel.Controls
         BottomEdge,
         RightEdge,
         TopEdge,
+        Left = LeftEdge,
+        Bottom = BottomEdge,
+        Right = RightEdge,
+        Top = TopEdge,
     }
 }

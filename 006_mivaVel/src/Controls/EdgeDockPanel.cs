@@ -5,9 +5,8 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Effects;
 using mivaVel.Extensions;
-using mivaVel.Resources.ImageLibrary.Controls;
+using static mivaVel.Resources.ImageLibrary.Controls;
 using mivaVel.Behaviors;
-using mivaVel.Behaviors.ThumbTouchBehaviors;
 namespace mivaVel.Controls
 {
 	/// <summary>

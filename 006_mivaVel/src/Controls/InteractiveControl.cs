@@ -57,7 +57,7 @@ namespace mivaVel.Controls
                 // The mode is stored on the behavior before attach or detach, so the behavior
                 // already holds the new mode when it joins or leaves the helper.
                 m_AudioBehavior.AudioMode = value;
-                if (value == AudioMode.Disabled)
+                if (value == AudioMode.None)
                 {
                     this.Detach(m_AudioBehavior);
                 }

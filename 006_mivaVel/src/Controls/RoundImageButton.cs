@@ -1,6 +1,6 @@
 using mivaVel.Extensions;
 using mivaVel.Input;
-using mivaVel.Resources.ImageLibrary.Controls;
+using static mivaVel.Resources.ImageLibrary.Controls;
 using System;
 using System.Linq;
 using System.Windows;

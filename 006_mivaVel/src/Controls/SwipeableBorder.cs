@@ -3,7 +3,7 @@ using System.Linq;
 using mivaVel.Behaviors;
 using System.Windows;
 using mivaVel.Input;
-using mivaVel.Resources.ImageLibrary.Controls;
+using static mivaVel.Resources.ImageLibrary.Controls;
 using mivaVel.Extensions;
 using System.Windows.Interactivity;
 using mivaVel.Table.Utilities;

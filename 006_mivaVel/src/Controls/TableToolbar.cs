@@ -6,7 +6,7 @@ namespace mivaVel.Controls
 	using System.Windows.Media;
 	using System.Windows.Media.Imaging;
 	using mivaVel.Input;
-	using mivaVel.Resources.ImageLibrary.Controls;
+	using static mivaVel.Resources.ImageLibrary.Controls;
     using mivaVel.Extensions;
 
 	/// <summary>

@@ -7,6 +7,7 @@ namespace mivaVel.Controls
 	using System.Windows.Media;
 	using mivaVel.Extensions;
 	using mivaVel.Input;
+	using ICloneable = mivaVel.ICloneable;
 
 	public sealed class TouchClonerEventArgs : EventArgs
 	{

@@ -7,7 +7,6 @@ using System.Diagnostics.CodeAnalysis;
 using BrataLio.Windows.Eventing;
 
 using mivaVel.Input;
-using mivaVel.Pointer;
 using mivaVel.Extensions;
 
 namespace mivaVel.Input

@@ -8,11 +8,11 @@ using mivaVel.Controls;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 
-using mivaVel.Resources.ImageLibrary;
+using static mivaVel.Resources.ImageLibrary;
 using mivaVel.Resources ;
 using mivaVel.Table.Utilities;
 
-using mivaVel.Speech;
+using mivaVel.TextToSpeech;
 
 namespace mivaVel.Overlay
 {

@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 using System.Windows;
-using mivaVel.Resources.ImageLibrary;
+using static mivaVel.Resources.ImageLibrary;
 
 namespace mivaVel.Preview
 {

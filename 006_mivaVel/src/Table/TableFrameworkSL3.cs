@@ -22,6 +22,14 @@ namespace mivaVel.Table
         public static int DefaultPort { get { return 12389; } }
 
         private string m_loadURI;
+
+        /// <summary>
+        /// The application's folder on the table server, ending in a separator.
+        /// </summary>
+        public override string ContentDirectory
+        {
+            get { return GetExecutableFolder() + "/"; }
+        }
         /// <summary>
         /// Contact radius for a tap, smaller on the 230i aspect ratio.
         /// </summary>
@@ -29,7 +37,7 @@ namespace mivaVel.Table
         {
             get
             {
-                if (mivaVel.Table.Utilities.Display.ScreenAspectRatio == ScreenAspectRatio.Table230i )
+                if (mivaVel.Table.Utilities.Display.ScreenAspectRatio == mivaVel.Table.Utilities.Display.AspectRatio.Standard )
                 {
                     return 10;
                 }
