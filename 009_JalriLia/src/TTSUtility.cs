@@ -63,8 +63,9 @@ namespace JalriLia
             // Represents the set of successful matches found by iteratively applying a Regex pattern to the input string.
             MatchCollection matches = _currencyTokens.Matches(content);
 
-            // The matches are taken from the normalised content before any replacement is made.
-            foreach (Match match in matches)
+            // The matches are taken from the normalised content before any replacement is made, and
+            // rewritten from the last to the first so that each one's index still holds.
+            foreach (Match match in matches.Cast<Match>().Reverse())
             {
                 string currencyValue = match.Value;
 
@@ -74,9 +75,9 @@ namespace JalriLia
 
                 if (isContentModified)
                 {
-                    // Replace rewrites every occurrence of the same token text. A repeated amount
-                    // is therefore replaced once but counted once per match.
-                    content = content.Replace(currencyValue, modifiedValue);
+                    // Only this match is rewritten; the space that the euro pattern may take before
+                    // the amount is kept.
+                    content = content.Remove(match.Index, match.Length).Insert(match.Index, currencyValue.Substring(0, currencyValue.Length - currencyValue.TrimStart().Length) + modifiedValue);
                     // changeCount is added to, not reset, so a caller can total changes across
                     // several calls.
                     changeCount = changeCount + 1;

@@ -33,6 +33,7 @@ namespace System.Windows
 
         public Application()
         {
+            BrowserHttp.Register();
             Current = this;
             Host = new SilverlightHost();
         }

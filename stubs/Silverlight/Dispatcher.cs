@@ -93,6 +93,7 @@ namespace System.Windows.Threading
             while (true)
             {
                 RunDue();
+                LayoutManager.UpdateLayout();
                 if (done()) return true;
                 long wait;
                 lock (gate) wait = queue.Count > 0 ? queue[0].Due - Now : 20;

@@ -64,12 +64,17 @@ namespace System.Windows.Input
             UIElement target = Captured ?? VisualTreeHelper.FindElementsInHostCoordinates(p, root).FirstOrDefault();
             if (target == null) return;
             e.OriginalSource = target;
-            for (UIElement el = target; el != null && !e.Handled; el = el.VisualParent)
+            try
             {
-                el.RaiseMouse(name, e);
-                if (name == "Down" && !e.Handled) el.OnMouseDownCore(e);
-                if (name == "Up" && !e.Handled) el.OnMouseUpCore(e);
+                for (UIElement el = target; el != null && !e.Handled; el = el.VisualParent)
+                {
+                    el.RaiseMouse(name, e);
+                    if (name == "Down" && !e.Handled) el.OnMouseDownCore(e);
+                    if (name == "Up" && !e.Handled) el.OnMouseUpCore(e);
+                }
             }
+            catch (Reflection.TargetInvocationException x) { Application.ReportUnhandled(x.InnerException ?? x); }
+            catch (Exception x) { Application.ReportUnhandled(x); }
         }
     }
 }

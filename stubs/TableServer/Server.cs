@@ -17,6 +17,7 @@ namespace TableServer
             ContentDirectory = Path.GetFullPath(contentDirectory);
             Port = port;
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Prefixes.Add("http://localhost:" + port + "/");
         }
 
         public string ContentDirectory { get; }

@@ -1,0 +1,88 @@
+// Plain stand-in for the Silverlight plug-in's browser network stack: a read from the table server
+// comes back whole, so its stream can be measured and rewound (WebClient's OpenRead result), as the
+// plug-in's was. .NET's WebClient uses it through WebRequest.RegisterPrefix; uploads keep .NET's
+// HttpWebRequest.
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Threading.Tasks;
+
+namespace System.Windows
+{
+    internal sealed class BrowserHttp : IWebRequestCreate
+    {
+        static readonly HttpClient client = new HttpClient();
+        static bool registered;
+
+        /// <summary>Reads from the table server: localhost at any port, and its saved files at the address that 001 names.</summary>
+        internal static void Register()
+        {
+            if (registered) return;
+            registered = true;
+            WebRequest.RegisterPrefix("http://localhost:", new BrowserHttp());
+            WebRequest.RegisterPrefix("http://127.0.0.1:12389/saved/", new BrowserHttp());
+        }
+
+        public WebRequest Create(Uri uri) { return new Request(uri); }
+
+        sealed class Request : WebRequest
+        {
+            readonly Uri uri;
+            public Request(Uri uri) { this.uri = uri; }
+
+            public override Uri RequestUri { get { return uri; } }
+            public override string Method { get; set; } = "GET";
+            public override WebHeaderCollection Headers { get; set; } = new WebHeaderCollection();
+            public override long ContentLength { get; set; }
+            public override string ContentType { get; set; }
+            public override ICredentials Credentials { get; set; }
+            public override IWebProxy Proxy { get; set; }
+            public override int Timeout { get; set; } = 100000;
+
+            public override WebResponse GetResponse()
+            {
+                HttpResponseMessage m = client.GetAsync(uri).GetAwaiter().GetResult();
+                var response = new Response(uri, m.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult());
+                if (!m.IsSuccessStatusCode)
+                    throw new WebException("The remote server returned an error: (" + (int)m.StatusCode + ").", null, WebExceptionStatus.ProtocolError, response);
+                return response;
+            }
+
+            public override Task<WebResponse> GetResponseAsync() { return Task.Run(GetResponse); }
+
+            public override IAsyncResult BeginGetResponse(AsyncCallback callback, object state)
+            {
+                Task<WebResponse> t = GetResponseAsync();
+                var tcs = new TaskCompletionSource<WebResponse>(state);
+                t.ContinueWith(done =>
+                {
+                    if (done.IsFaulted) tcs.TrySetException(done.Exception.InnerExceptions);
+                    else tcs.TrySetResult(done.Result);
+                    callback?.Invoke(tcs.Task);
+                });
+                return tcs.Task;
+            }
+
+            public override WebResponse EndGetResponse(IAsyncResult asyncResult)
+            {
+                return ((Task<WebResponse>)asyncResult).GetAwaiter().GetResult();
+            }
+
+            public override void Abort() { }
+        }
+
+        sealed class Response : WebResponse
+        {
+            readonly Uri uri;
+            readonly byte[] body;
+            public Response(Uri uri, byte[] body) { this.uri = uri; this.body = body; }
+            public override Uri ResponseUri { get { return uri; } }
+            public override long ContentLength { get { return body.Length; } set { } }
+            public override string ContentType { get; set; } = "application/octet-stream";
+            public override WebHeaderCollection Headers { get; } = new WebHeaderCollection();
+            public override Stream GetResponseStream() { return new MemoryStream(body, false); }
+            public override void Close() { }
+        }
+    }
+}
