@@ -242,7 +242,7 @@ namespace System.Windows.Media.Animation
                 var (obj, dp) = c.TargetProperty.Resolve(target);
                 tracks.Add(new Track { Animation = c, Object = obj, Property = dp, BaseValue = obj.GetValue(dp) });
             }
-            elapsed = 0;
+            elapsed = -(BeginTime ?? TimeSpan.Zero).TotalMilliseconds;
             paused = false;
             lastFrame = Dispatcher.Main.Now;
             if (!running)
