@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+
+namespace Tests
+{
+    /// <summary>A program started as a person starts it: stubs/Host on a content folder, commands on its standard input.</summary>
+    sealed class HostProcess : IDisposable
+    {
+        readonly Process process;
+
+        static int nextPort = 20000 + Environment.ProcessId % 10000;
+
+        public HostProcess(string app, string content)
+        {
+            int port = nextPort++;
+            string bin = AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
+            string framework = Path.GetFileName(bin), configuration = Path.GetFileName(Path.GetDirectoryName(bin));
+            string root = bin;
+            while (!File.Exists(Path.Combine(root, "Table.slnx"))) root = Path.GetDirectoryName(root);
+            var start = new ProcessStartInfo("dotnet")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                UseShellExecute = false,
+            };
+            foreach (string a in new[] { Path.Combine(root, "stubs", "Host", "bin", configuration, framework, "Host.dll"), app, "--content", content, "--port", port.ToString() })
+                start.ArgumentList.Add(a);
+            process = Process.Start(start);
+        }
+
+        public void Send(string command) { process.StandardInput.WriteLine(command); }
+
+        /// <summary>The screen as `tree` prints it, a line an element.</summary>
+        public List<string> Tree()
+        {
+            Send("tree");
+            var lines = new List<string>();
+            string line;
+            while ((line = process.StandardOutput.ReadLine()) != null && line != ".") lines.Add(line);
+            return lines;
+        }
+
+        /// <summary>An element's bounds on a `tree` line.</summary>
+        public static (int X, int Y, int W, int H) Bounds(string line)
+        {
+            Match m = Regex.Match(line, @"\((-?\d+),(-?\d+) (\d+)x(\d+)\)");
+            return (int.Parse(m.Groups[1].Value), int.Parse(m.Groups[2].Value), int.Parse(m.Groups[3].Value), int.Parse(m.Groups[4].Value));
+        }
+
+        public static (int X, int Y) Centre(string line)
+        {
+            var b = Bounds(line);
+            return (b.X + b.W / 2, b.Y + b.H / 2);
+        }
+
+        public void Dispose()
+        {
+            try { Send("quit"); } catch (IOException) { }
+            if (!process.WaitForExit(10000)) process.Kill();
+            process.Dispose();
+        }
+    }
+}

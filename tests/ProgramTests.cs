@@ -1,0 +1,110 @@
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Xunit;
+
+namespace Tests
+{
+    public class ProgramTests
+    {
+        static string Content(params (string Path, byte[] Bytes)[] files)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "content-" + Path.GetRandomFileName());
+            foreach (var f in files)
+            {
+                string path = Path.Combine(dir, "saved", f.Path);
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                File.WriteAllBytes(path, f.Bytes);
+            }
+            return dir;
+        }
+
+        static byte[] Text(string s) { return System.Text.Encoding.UTF8.GetBytes(s); }
+
+        [Fact]
+        public void PaintStepsThroughItsBackgroundsWithTheToolbar()
+        {
+            string content = Content(
+                ("Paint/config.xml", Text("<TableApplication><Instructions>Colour it in.</Instructions><Backgrounds>" +
+                    "<Background Path=\"one.png\" /><Background Path=\"two.png\" /><Background Path=\"missing.png\" /></Backgrounds></TableApplication>")),
+                ("Paint/one.png", Png.Bytes(1024, 768)), ("Paint/two.png", Png.Bytes(800, 600)));
+            using (var host = new HostProcess("Paint", content))
+            {
+                host.Send("wait 1000");
+                var tree = host.Tree();
+                Assert.Contains("background=ImageBrush stream 1024x768", tree.Single(l => l.Contains("PaintManager")));
+                Assert.Equal(4, tree.Count(l => l.Contains("text=\"Colour it in.\"")));
+                var next = HostProcess.Centre(tree.Single(l => l.Contains("toolbar_right_arrow")));
+                var previous = HostProcess.Centre(tree.Single(l => l.Contains("toolbar_left_arrow")));
+                var full = HostProcess.Centre(tree.Single(l => l.Contains("toolbar_fullscreen")));
+
+                string Background() { host.Send("wait 300"); return host.Tree().Single(l => l.Contains("PaintManager")); }
+                host.Send($"tap {next.X} {next.Y}");
+                Assert.Contains("stream 800x600", Background());
+                host.Send($"tap {next.X} {next.Y}");
+                Assert.Contains("Backgrounds/green_4x3.png", Background());
+                host.Send($"tap {next.X} {next.Y}");
+                Assert.Contains("background=#FF000000", Background());
+                host.Send($"tap {previous.X} {previous.Y}");
+                Assert.Contains("Backgrounds/green_4x3.png", Background());
+
+                host.Send($"tap {full.X} {full.Y}");
+                Assert.Contains(host.Tree(), l => l.Contains("toolbar_normal_screen"));
+            }
+        }
+
+        [Fact]
+        public void MediaScattersDraggableItemsThatPlayTheirAudio()
+        {
+            byte[] wav = new byte[44 + 11025 * 2];
+            Text("RIFF").CopyTo(wav, 0);
+            Text("WAVEfmt ").CopyTo(wav, 8);
+            new byte[] { 16, 0, 0, 0, 1, 0, 1, 0, 0x22, 0x56, 0, 0, 0x44, 0xAC, 0, 0, 2, 0, 16, 0 }.CopyTo(wav, 16);
+            Text("data").CopyTo(wav, 36);
+            System.BitConverter.GetBytes(11025 * 2).CopyTo(wav, 40);
+            string content = Content(
+                ("Media/config.xml", Text("<TableApplication name=\"Media\" version=\"2.5\" background=\"back.png\">" +
+                    "<Instructions>Move them.</Instructions><ArrayOfFileXML>" +
+                    "<FileXML audioMode=\"File\" audioContent=\"a.wav\"><FileName>a.png</FileName></FileXML>" +
+                    "<FileXML><FileName>b.png</FileName></FileXML></ArrayOfFileXML></TableApplication>")),
+                ("Media/back.png", Png.Bytes(1024, 768)), ("Media/a.png", Png.Bytes(200, 150)), ("Media/b.png", Png.Bytes(150, 200)),
+                ("Media/a.wav", wav));
+            using (var host = new HostProcess("Media", content))
+            {
+                host.Send("wait 1000");
+                var tree = host.Tree();
+                Assert.Contains(tree, l => l.Contains("background=ImageBrush stream 1024x768"));
+                Assert.Equal(2, tree.Count(l => l.Contains("DraggableImage")));
+                Assert.Equal(4, tree.Count(l => l.Contains("text=\"Move them.\"")));
+
+                // The instructions fade after their reading time; until then they take the touches.
+                host.Send("wait 9500");
+                tree = host.Tree();
+                Assert.Contains("opacity=0 ", tree.Single(l => l.Contains("EdgeDockPanel")));
+
+                // Drag the silent item to the side away from the other one: it follows the finger (and
+                // may fly on a little after it), stays on the table and comes to rest.
+                var a = HostProcess.Centre(tree[tree.FindIndex(l => l.Contains("image=stream 200x150")) - 1]);
+                var from = HostProcess.Centre(tree[tree.FindIndex(l => l.Contains("image=stream 150x200")) - 1]);
+                int toX = a.X < 512 ? 850 : 170, dx = toX - from.X, dy = 400 - from.Y;
+                host.Send($"drag {from.X} {from.Y} {toX} 400");
+                host.Send("wait 2500");
+                tree = host.Tree();
+                string moved = tree[tree.FindIndex(l => l.Contains("image=stream 150x200")) - 1];
+                var to = HostProcess.Centre(moved);
+                Assert.True((to.X - from.X) * dx + (to.Y - from.Y) * dy > (dx * dx + dy * dy) / 2, moved);
+                Assert.InRange(to.X, 0, 1024);
+                Assert.InRange(to.Y, 0, 768);
+                host.Send("wait 500");
+                Assert.Contains(moved, host.Tree());
+
+                // A tap on the item with audio plays its sound.
+                host.Send($"tap {a.X} {a.Y}");
+                host.Send("wait 100");
+                Assert.Contains(host.Tree(), l => l.Contains("media=Playing"));
+                host.Send("wait 800");
+                Assert.DoesNotContain(host.Tree(), l => l.Contains("media=Playing"));
+            }
+        }
+    }
+}
