@@ -66,7 +66,7 @@ namespace Tests
                 ("Media/config.xml", Text("<TableApplication name=\"Media\" version=\"2.5\" background=\"back.png\">" +
                     "<Instructions>Move them.</Instructions><ArrayOfFileXML>" +
                     "<FileXML audioMode=\"File\" audioContent=\"a.wav\"><FileName>a.png</FileName></FileXML>" +
-                    "<FileXML><FileName>b.png</FileName></FileXML></ArrayOfFileXML></TableApplication>")),
+                    "<FileXML><FileName>b.png</FileName></FileXML><FileXML><FileName>c.wmv</FileName></FileXML></ArrayOfFileXML></TableApplication>")),
                 ("Media/back.png", Png.Bytes(1024, 768)), ("Media/a.png", Png.Bytes(200, 150)), ("Media/b.png", Png.Bytes(150, 200)),
                 ("Media/a.wav", wav));
             using (var host = new HostProcess("Media", content))
@@ -74,7 +74,8 @@ namespace Tests
                 host.Send("wait 1000");
                 var tree = host.Tree();
                 Assert.Contains(tree, l => l.Contains("background=ImageBrush stream 1024x768"));
-                Assert.Equal(2, tree.Count(l => l.Contains("DraggableImage")));
+                Assert.Equal(3, tree.Count(l => l.Contains("DraggableImage")));
+                Assert.Contains(tree, l => l.Contains("image=/Media;component/Resources/Images/video_icon.png"));
                 Assert.Equal(4, tree.Count(l => l.Contains("text=\"Move them.\"")));
 
                 // The instructions fade after their reading time; until then they take the touches.
@@ -84,22 +85,26 @@ namespace Tests
 
                 // Drag the silent item to the side away from the other one: it follows the finger (and
                 // may fly on a little after it), stays on the table and comes to rest.
-                var a = HostProcess.Centre(tree[tree.FindIndex(l => l.Contains("image=stream 200x150")) - 1]);
-                var from = HostProcess.Centre(tree[tree.FindIndex(l => l.Contains("image=stream 150x200")) - 1]);
-                int toX = a.X < 512 ? 850 : 170, dx = toX - from.X, dy = 400 - from.Y;
+                var a = HostProcess.Bounds(tree[tree.FindIndex(l => l.Contains("image=stream 200x150")) - 1]);
+                var b = HostProcess.Bounds(tree[tree.FindIndex(l => l.Contains("image=stream 150x200")) - 1]);
+                var from = (from i in Enumerable.Range(3, 5) from j in Enumerable.Range(3, 5)
+                            let x = b.X + b.W * i / 10 let y = b.Y + b.H * j / 10
+                            orderby x < a.X || x > a.X + a.W || y < a.Y || y > a.Y + a.H descending
+                            select (X: x, Y: y)).First();
+                int toX = a.X + a.W / 2 < 512 ? 850 : 170, dx = toX - from.X, dy = 400 - from.Y;
                 host.Send($"drag {from.X} {from.Y} {toX} 400");
                 host.Send("wait 2500");
                 tree = host.Tree();
                 string moved = tree[tree.FindIndex(l => l.Contains("image=stream 150x200")) - 1];
                 var to = HostProcess.Centre(moved);
-                Assert.True((to.X - from.X) * dx + (to.Y - from.Y) * dy > (dx * dx + dy * dy) / 2, moved);
+                Assert.True((to.X - b.X - b.W / 2) * dx + (to.Y - b.Y - b.H / 2) * dy > (dx * dx + dy * dy) / 2, moved);
                 Assert.InRange(to.X, 0, 1024);
                 Assert.InRange(to.Y, 0, 768);
                 host.Send("wait 500");
                 Assert.Contains(moved, host.Tree());
 
                 // A tap on the item with audio plays its sound.
-                host.Send($"tap {a.X} {a.Y}");
+                host.Send($"tap {a.X + a.W / 2} {a.Y + a.H / 2}");
                 host.Send("wait 100");
                 Assert.Contains(host.Tree(), l => l.Contains("media=Playing"));
                 host.Send("wait 800");
