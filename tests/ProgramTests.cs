@@ -21,19 +21,33 @@ namespace Tests
 
         static byte[] Text(string s) { return System.Text.Encoding.UTF8.GetBytes(s); }
 
+        /// <summary>A silent WAV of the given length: 16-bit mono at 22050 Hz.</summary>
+        static byte[] Wav(int ms)
+        {
+            int data = 22050 * 2 * ms / 1000;
+            byte[] wav = new byte[44 + data];
+            Text("RIFF").CopyTo(wav, 0);
+            Text("WAVEfmt ").CopyTo(wav, 8);
+            new byte[] { 16, 0, 0, 0, 1, 0, 1, 0, 0x22, 0x56, 0, 0, 0x44, 0xAC, 0, 0, 2, 0, 16, 0 }.CopyTo(wav, 16);
+            Text("data").CopyTo(wav, 36);
+            System.BitConverter.GetBytes(data).CopyTo(wav, 40);
+            return wav;
+        }
+
         [Fact]
         public void PaintStepsThroughItsBackgroundsWithTheToolbar()
         {
             string content = Content(
-                ("Paint/config.xml", Text("<TableApplication><Instructions>Colour it in.</Instructions><Backgrounds>" +
+                ("Paint/config.xml", Text("<TableApplication><Instructions audioMode=\"File\" audioContent=\"intro.wav\">Colour it in.</Instructions><Backgrounds>" +
                     "<Background Path=\"one.png\" /><Background Path=\"two.png\" /><Background Path=\"missing.png\" /></Backgrounds></TableApplication>")),
-                ("Paint/one.png", Png.Bytes(1024, 768)), ("Paint/two.png", Png.Bytes(800, 600)));
+                ("Paint/one.png", Png.Bytes(1024, 768)), ("Paint/two.png", Png.Bytes(800, 600)), ("Paint/intro.wav", Wav(2000)));
             using (var host = new HostProcess("Paint", content))
             {
                 host.Send("wait 1000");
                 var tree = host.Tree();
                 Assert.Contains("background=ImageBrush stream 1024x768", tree.Single(l => l.Contains("PaintManager")));
                 Assert.Equal(4, tree.Count(l => l.Contains("text=\"Colour it in.\"")));
+                Assert.Contains(tree, l => l.Contains("media=Playing"));
                 var next = HostProcess.Centre(tree.Single(l => l.Contains("toolbar_right_arrow")));
                 var previous = HostProcess.Centre(tree.Single(l => l.Contains("toolbar_left_arrow")));
                 var full = HostProcess.Centre(tree.Single(l => l.Contains("toolbar_fullscreen")));
@@ -56,19 +70,13 @@ namespace Tests
         [Fact]
         public void MediaScattersDraggableItemsThatPlayTheirAudio()
         {
-            byte[] wav = new byte[44 + 11025 * 2];
-            Text("RIFF").CopyTo(wav, 0);
-            Text("WAVEfmt ").CopyTo(wav, 8);
-            new byte[] { 16, 0, 0, 0, 1, 0, 1, 0, 0x22, 0x56, 0, 0, 0x44, 0xAC, 0, 0, 2, 0, 16, 0 }.CopyTo(wav, 16);
-            Text("data").CopyTo(wav, 36);
-            System.BitConverter.GetBytes(11025 * 2).CopyTo(wav, 40);
             string content = Content(
                 ("Media/config.xml", Text("<TableApplication name=\"Media\" version=\"2.5\" background=\"back.png\">" +
                     "<Instructions>Move them.</Instructions><ArrayOfFileXML>" +
                     "<FileXML audioMode=\"File\" audioContent=\"a.wav\"><FileName>a.png</FileName></FileXML>" +
                     "<FileXML><FileName>b.png</FileName></FileXML><FileXML><FileName>c.wmv</FileName></FileXML></ArrayOfFileXML></TableApplication>")),
                 ("Media/back.png", Png.Bytes(1024, 768)), ("Media/a.png", Png.Bytes(200, 150)), ("Media/b.png", Png.Bytes(150, 200)),
-                ("Media/a.wav", wav));
+                ("Media/a.wav", Wav(500)));
             using (var host = new HostProcess("Media", content))
             {
                 host.Send("wait 1000");
@@ -83,23 +91,22 @@ namespace Tests
                 tree = host.Tree();
                 Assert.Contains("opacity=0 ", tree.Single(l => l.Contains("EdgeDockPanel")));
 
-                // Drag the silent item to the side away from the other one: it follows the finger (and
-                // may fly on a little after it), stays on the table and comes to rest.
+                // Drag the silent item to the side away from the other one: it follows the finger and
+                // comes to rest there.
                 var a = HostProcess.Bounds(tree[tree.FindIndex(l => l.Contains("image=stream 200x150")) - 1]);
                 var b = HostProcess.Bounds(tree[tree.FindIndex(l => l.Contains("image=stream 150x200")) - 1]);
-                var from = (from i in Enumerable.Range(3, 5) from j in Enumerable.Range(3, 5)
+                var from = (from i in new[] { 5, 3, 7 } from j in new[] { 5, 3, 7 }
                             let x = b.X + b.W * i / 10 let y = b.Y + b.H * j / 10
                             orderby x < a.X || x > a.X + a.W || y < a.Y || y > a.Y + a.H descending
                             select (X: x, Y: y)).First();
-                int toX = a.X + a.W / 2 < 512 ? 850 : 170, dx = toX - from.X, dy = 400 - from.Y;
+                int toX = a.X + a.W / 2 < 512 ? 850 : 170;
                 host.Send($"drag {from.X} {from.Y} {toX} 400");
                 host.Send("wait 2500");
                 tree = host.Tree();
                 string moved = tree[tree.FindIndex(l => l.Contains("image=stream 150x200")) - 1];
                 var to = HostProcess.Centre(moved);
-                Assert.True((to.X - b.X - b.W / 2) * dx + (to.Y - b.Y - b.H / 2) * dy > (dx * dx + dy * dy) / 2, moved);
-                Assert.InRange(to.X, 0, 1024);
-                Assert.InRange(to.Y, 0, 768);
+                Assert.InRange(to.X, toX - 60, toX + 60);
+                Assert.InRange(to.Y, 340, 460);
                 host.Send("wait 500");
                 Assert.Contains(moved, host.Tree());
 

@@ -111,12 +111,14 @@ namespace Host
                     Mouse.Up(new Point(N(1), N(2)));
                     break;
                 case "drag":
+                    // A finger's path: a move every 10 ms and at most 8 px apart.
                     Point from = new Point(N(1), N(2)), to = new Point(N(3), N(4));
+                    int steps = Math.Max(10, (int)(Math.Sqrt((to.X - from.X) * (to.X - from.X) + (to.Y - from.Y) * (to.Y - from.Y)) / 8));
                     Mouse.Down(from);
-                    for (int i = 1; i <= 10; i++)
+                    for (int i = 1; i <= steps; i++)
                     {
-                        dispatcher.Run(20);
-                        Mouse.Move(new Point(from.X + (to.X - from.X) * i / 10, from.Y + (to.Y - from.Y) * i / 10));
+                        dispatcher.Run(10);
+                        Mouse.Move(new Point(from.X + (to.X - from.X) * i / steps, from.Y + (to.Y - from.Y) * i / steps));
                     }
                     dispatcher.Run(20);
                     Mouse.Up(to);

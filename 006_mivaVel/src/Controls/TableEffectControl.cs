@@ -339,6 +339,8 @@ namespace mivaVel.Controls
 
                 if (Duration.Automatic == effect.Sound.NaturalDuration || new Duration(TimeSpan.Zero) == effect.Sound.NaturalDuration)
                 {
+                    // An effect that follows another in the queue fades after its own sound too.
+                    m_bIsPlayingEffect = false;
                     IsHitTestVisible = true;
                     m_effectPanel.Opacity = (double)m_fadeOutAnimation.From;
                     if (effect.Background != null)
