@@ -72,9 +72,8 @@ namespace System.Windows.Media.Animation
 
     public struct RepeatBehavior
     {
-        public RepeatBehavior(double count) { Count = count; HasCount = true; }
+        public RepeatBehavior(double count) { Count = count; }
         public double Count { get; private set; }
-        public bool HasCount { get; private set; }
         public static RepeatBehavior Forever { get { return new RepeatBehavior { Count = double.PositiveInfinity }; } }
     }
 
@@ -101,7 +100,6 @@ namespace System.Windows.Media.Animation
 
         internal DependencyObject Target;
         internal PropertyPath TargetProperty;
-        internal string TargetName;
 
         /// <summary>The length of one forward pass when Duration is Automatic.</summary>
         internal virtual TimeSpan NaturalDuration { get { return TimeSpan.FromSeconds(1); } }
@@ -210,7 +208,6 @@ namespace System.Windows.Media.Animation
 
         public static void SetTarget(Timeline timeline, DependencyObject target) { timeline.Target = target; }
         public static void SetTargetProperty(Timeline element, PropertyPath path) { element.TargetProperty = path; }
-        public static void SetTargetName(Timeline element, string name) { element.TargetName = name; }
 
         sealed class Track
         {
@@ -237,9 +234,8 @@ namespace System.Windows.Media.Animation
             tracks = new List<Track>();
             foreach (var c in Children)
             {
-                DependencyObject target = c.Target ?? (c.TargetName != null ? (DependencyObject)FindInScope(c.TargetName) : null);
-                if (target == null || c.TargetProperty == null) throw new InvalidOperationException("Cannot resolve the animation's target.");
-                var (obj, dp) = c.TargetProperty.Resolve(target);
+                if (c.Target == null || c.TargetProperty == null) throw new InvalidOperationException("Cannot resolve the animation's target.");
+                var (obj, dp) = c.TargetProperty.Resolve(c.Target);
                 tracks.Add(new Track { Animation = c, Object = obj, Property = dp, BaseValue = obj.GetValue(dp) });
             }
             elapsed = -(BeginTime ?? TimeSpan.Zero).TotalMilliseconds;
@@ -252,31 +248,6 @@ namespace System.Windows.Media.Animation
                 Dispatcher.Main.StartFrames();
             }
             Apply();
-        }
-
-        object FindInScope(string name)
-        {
-            foreach (var fe in AllRootElements())
-            {
-                object o = fe.FindName(name);
-                if (o != null) return o;
-            }
-            return null;
-        }
-
-        static IEnumerable<FrameworkElement> AllRootElements()
-        {
-            if (Application.Current?.RootVisual is FrameworkElement root)
-            {
-                var stack = new Stack<UIElement>();
-                stack.Push(root);
-                while (stack.Count > 0)
-                {
-                    var e = stack.Pop();
-                    if (e is FrameworkElement fe && fe.NameScope != null) yield return fe;
-                    foreach (var c in e.VisualChildren) stack.Push(c);
-                }
-            }
         }
 
         void OnFrame()

@@ -134,7 +134,6 @@ namespace System.Windows
                     var elements = new List<FrameworkElement>();
                     Collect(root, elements);
                     foreach (var fe in elements) fe.CheckSizeChanged();
-                    foreach (var fe in elements) fe.RaiseLayoutUpdated();
                 }
             }
             finally { running = false; }
@@ -173,8 +172,6 @@ namespace System.Windows.Interop
             }
         }
         public event EventHandler FullScreenChanged;
-        public event EventHandler Resized;
-        internal void RaiseResized() { Resized?.Invoke(this, EventArgs.Empty); LayoutManager.Invalidate(); }
     }
 }
 

@@ -31,29 +31,22 @@ namespace System.Windows
             readonly Uri uri;
             public Request(Uri uri) { this.uri = uri; }
 
-            public override Uri RequestUri { get { return uri; } }
             public override string Method { get; set; } = "GET";
             public override WebHeaderCollection Headers { get; set; } = new WebHeaderCollection();
             public override long ContentLength { get; set; }
-            public override string ContentType { get; set; }
-            public override ICredentials Credentials { get; set; }
-            public override IWebProxy Proxy { get; set; }
-            public override int Timeout { get; set; } = 100000;
 
             public override WebResponse GetResponse()
             {
                 HttpResponseMessage m = client.GetAsync(uri).GetAwaiter().GetResult();
-                var response = new Response(uri, m.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult());
+                var response = new Response(m.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult());
                 if (!m.IsSuccessStatusCode)
                     throw new WebException("The remote server returned an error: (" + (int)m.StatusCode + ").", null, WebExceptionStatus.ProtocolError, response);
                 return response;
             }
 
-            public override Task<WebResponse> GetResponseAsync() { return Task.Run(GetResponse); }
-
             public override IAsyncResult BeginGetResponse(AsyncCallback callback, object state)
             {
-                Task<WebResponse> t = GetResponseAsync();
+                Task<WebResponse> t = Task.Run(GetResponse);
                 var tcs = new TaskCompletionSource<WebResponse>(state);
                 t.ContinueWith(done =>
                 {
@@ -68,21 +61,14 @@ namespace System.Windows
             {
                 return ((Task<WebResponse>)asyncResult).GetAwaiter().GetResult();
             }
-
-            public override void Abort() { }
         }
 
         sealed class Response : WebResponse
         {
-            readonly Uri uri;
             readonly byte[] body;
-            public Response(Uri uri, byte[] body) { this.uri = uri; this.body = body; }
-            public override Uri ResponseUri { get { return uri; } }
+            public Response(byte[] body) { this.body = body; }
             public override long ContentLength { get { return body.Length; } set { } }
-            public override string ContentType { get; set; } = "application/octet-stream";
-            public override WebHeaderCollection Headers { get; } = new WebHeaderCollection();
             public override Stream GetResponseStream() { return new MemoryStream(body, false); }
-            public override void Close() { }
         }
     }
 }

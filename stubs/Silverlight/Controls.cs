@@ -153,13 +153,10 @@ namespace System.Windows.Controls
         public ColumnDefinitionCollection ColumnDefinitions { get; private set; }
 
         public static int GetRow(UIElement element) { return (int)element.GetValue(RowProperty); }
-        public static void SetRow(UIElement element, int value) { element.SetValue(RowProperty, value); }
         public static int GetColumn(UIElement element) { return (int)element.GetValue(ColumnProperty); }
         public static void SetColumn(UIElement element, int value) { element.SetValue(ColumnProperty, value); }
         public static int GetRowSpan(UIElement element) { return (int)element.GetValue(RowSpanProperty); }
-        public static void SetRowSpan(UIElement element, int value) { element.SetValue(RowSpanProperty, value); }
         public static int GetColumnSpan(UIElement element) { return (int)element.GetValue(ColumnSpanProperty); }
-        public static void SetColumnSpan(UIElement element, int value) { element.SetValue(ColumnSpanProperty, value); }
 
         List<GridLength> Lengths(bool rows)
         {
@@ -308,8 +305,6 @@ namespace System.Windows.Controls
         public static readonly DependencyProperty FontFamilyProperty = DependencyProperty.Framework("FontFamily", typeof(FontFamily), typeof(Control), new FontFamily("Portable User Interface"));
         public static readonly DependencyProperty FontWeightProperty = DependencyProperty.Framework("FontWeight", typeof(FontWeight), typeof(Control), FontWeights.Normal);
         public static readonly DependencyProperty IsEnabledProperty = DependencyProperty.Framework("IsEnabled", typeof(bool), typeof(Control), true, LayoutEffect.Render);
-        public static readonly DependencyProperty HorizontalContentAlignmentProperty = DependencyProperty.Framework("HorizontalContentAlignment", typeof(HorizontalAlignment), typeof(Control), HorizontalAlignment.Center);
-        public static readonly DependencyProperty VerticalContentAlignmentProperty = DependencyProperty.Framework("VerticalContentAlignment", typeof(VerticalAlignment), typeof(Control), VerticalAlignment.Center);
 
         public Brush Background { get { return (Brush)GetValue(BackgroundProperty); } set { SetValue(BackgroundProperty, value); } }
         public Brush Foreground { get { return (Brush)GetValue(ForegroundProperty); } set { SetValue(ForegroundProperty, value); } }
@@ -320,10 +315,7 @@ namespace System.Windows.Controls
         public FontFamily FontFamily { get { return (FontFamily)GetValue(FontFamilyProperty); } set { SetValue(FontFamilyProperty, value); } }
         public FontWeight FontWeight { get { return (FontWeight)GetValue(FontWeightProperty); } set { SetValue(FontWeightProperty, value); } }
         public bool IsEnabled { get { return (bool)GetValue(IsEnabledProperty); } set { SetValue(IsEnabledProperty, value); } }
-        public HorizontalAlignment HorizontalContentAlignment { get { return (HorizontalAlignment)GetValue(HorizontalContentAlignmentProperty); } set { SetValue(HorizontalContentAlignmentProperty, value); } }
-        public VerticalAlignment VerticalContentAlignment { get { return (VerticalAlignment)GetValue(VerticalContentAlignmentProperty); } set { SetValue(VerticalContentAlignmentProperty, value); } }
 
-        public bool IsTabStop { get; set; }
         public bool Focus() { return true; }
 
         internal override Thickness Inset

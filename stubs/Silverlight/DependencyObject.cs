@@ -65,8 +65,6 @@ namespace System.Windows
         internal bool IsAttached { get; private set; }
         internal LayoutEffect Effect { get; private set; }
 
-        public PropertyMetadata GetMetadata(Type forType) { return Metadata; }
-
         public static DependencyProperty Register(string name, Type propertyType, Type ownerType, PropertyMetadata typeMetadata)
         {
             return new DependencyProperty(name, propertyType, ownerType, typeMetadata, false);
@@ -125,13 +123,6 @@ namespace System.Windows
             object old = GetValue(dp);
             values[dp] = value;
             Changed(dp, old, value);
-        }
-
-        public void ClearValue(DependencyProperty dp)
-        {
-            object old = GetValue(dp);
-            values.Remove(dp);
-            Changed(dp, old, dp.Metadata.DefaultValue);
         }
 
         void Changed(DependencyProperty dp, object old, object value)

@@ -15,7 +15,6 @@ namespace System.Windows.Controls
         public static void Pick(params string[] paths) { lock (picks) picks.Enqueue(paths); }
 
         public string Filter { get; set; }
-        public int FilterIndex { get; set; }
         public bool Multiselect { get; set; }
         public IEnumerable<FileInfo> Files { get; private set; }
         public FileInfo File { get { return Files?.FirstOrDefault(); } }

@@ -82,7 +82,6 @@ namespace System.Windows.Media.Imaging
 
         public event EventHandler<RoutedEventArgs> ImageOpened;
         public event EventHandler<ExceptionRoutedEventArgs> ImageFailed;
-        public event EventHandler<DownloadProgressEventArgs> DownloadProgress;
 
         public Uri UriSource
         {
@@ -121,11 +120,6 @@ namespace System.Windows.Media.Imaging
         }
 
         public override string ToString() { return uriSource != null ? uriSource.OriginalString : "stream " + PixelWidth + "x" + PixelHeight; }
-    }
-
-    public sealed class DownloadProgressEventArgs : EventArgs
-    {
-        public int Progress { get; internal set; }
     }
 
     public sealed class WriteableBitmap : BitmapSource

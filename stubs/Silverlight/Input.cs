@@ -52,9 +52,7 @@ namespace System.Windows.Input
         {
             Raise("Up", p, new MouseButtonEventArgs(p));
             LeftButtonDown = false;
-            UIElement captured = Captured;
             Captured = null;
-            captured?.RaiseMouse("Lost", new MouseEventArgs(p));
         }
 
         static void Raise(string name, Point p, MouseButtonEventArgs e)

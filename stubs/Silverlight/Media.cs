@@ -9,8 +9,6 @@ using System.Linq;
 namespace System.Windows.Media
 {
     public enum Stretch { None, Fill, Uniform, UniformToFill }
-    public enum AlignmentX { Left, Center, Right }
-    public enum AlignmentY { Top, Center, Bottom }
 
     public struct Matrix
     {
@@ -23,7 +21,6 @@ namespace System.Windows.Media
         public double OffsetX { get; set; }
         public double OffsetY { get; set; }
         public static Matrix Identity { get { return new Matrix(1, 0, 0, 1, 0, 0); } }
-        public bool IsIdentity { get { return this == Identity; } }
         internal static Matrix Translation(double x, double y) { return new Matrix(1, 0, 0, 1, x, y); }
 
         /// <summary>a then b (row vectors: p * a * b).</summary>
@@ -193,10 +190,8 @@ namespace System.Windows.Media
         public static Color Orange { get { return C(0xFFFFA500); } }
         public static Color Purple { get { return C(0xFF800080); } }
         public static Color Gray { get { return C(0xFF808080); } }
-        public static Color DarkGray { get { return C(0xFFA9A9A9); } }
         public static Color LightGray { get { return C(0xFFD3D3D3); } }
         public static Color Brown { get { return C(0xFFA52A2A); } }
-        public static Color Cyan { get { return C(0xFF00FFFF); } }
         public static Color Magenta { get { return C(0xFFFF00FF); } }
     }
 
@@ -204,10 +199,8 @@ namespace System.Windows.Media
     {
         public static readonly DependencyProperty OpacityProperty = DependencyProperty.Framework("Opacity", typeof(double), typeof(Brush), 1.0, LayoutEffect.Render);
         public static readonly DependencyProperty TransformProperty = DependencyProperty.Framework("Transform", typeof(Transform), typeof(Brush), null, LayoutEffect.Render);
-        public static readonly DependencyProperty RelativeTransformProperty = DependencyProperty.Framework("RelativeTransform", typeof(Transform), typeof(Brush), null, LayoutEffect.Render);
         public double Opacity { get { return (double)GetValue(OpacityProperty); } set { SetValue(OpacityProperty, value); } }
         public Transform Transform { get { return (Transform)GetValue(TransformProperty); } set { SetValue(TransformProperty, value); } }
-        public Transform RelativeTransform { get { return (Transform)GetValue(RelativeTransformProperty); } set { SetValue(RelativeTransformProperty, value); } }
     }
 
     public sealed class SolidColorBrush : Brush
@@ -222,11 +215,7 @@ namespace System.Windows.Media
     public abstract class TileBrush : Brush
     {
         public static readonly DependencyProperty StretchProperty = DependencyProperty.Framework("Stretch", typeof(Stretch), typeof(TileBrush), Stretch.Fill, LayoutEffect.Render);
-        public static readonly DependencyProperty AlignmentXProperty = DependencyProperty.Framework("AlignmentX", typeof(AlignmentX), typeof(TileBrush), AlignmentX.Center, LayoutEffect.Render);
-        public static readonly DependencyProperty AlignmentYProperty = DependencyProperty.Framework("AlignmentY", typeof(AlignmentY), typeof(TileBrush), AlignmentY.Center, LayoutEffect.Render);
         public Stretch Stretch { get { return (Stretch)GetValue(StretchProperty); } set { SetValue(StretchProperty, value); } }
-        public AlignmentX AlignmentX { get { return (AlignmentX)GetValue(AlignmentXProperty); } set { SetValue(AlignmentXProperty, value); } }
-        public AlignmentY AlignmentY { get { return (AlignmentY)GetValue(AlignmentYProperty); } set { SetValue(AlignmentYProperty, value); } }
     }
 
     public sealed class ImageBrush : TileBrush
@@ -318,16 +307,6 @@ namespace System.Windows.Media
         public static DependencyObject GetParent(DependencyObject reference)
         {
             return (reference as UIElement)?.VisualParent;
-        }
-
-        public static int GetChildrenCount(DependencyObject reference)
-        {
-            return (reference as UIElement)?.VisualChildren.Count() ?? 0;
-        }
-
-        public static DependencyObject GetChild(DependencyObject reference, int childIndex)
-        {
-            return ((UIElement)reference).VisualChildren.ElementAt(childIndex);
         }
 
         /// <summary>Elements under a point in root coordinates, topmost first, ancestors included.</summary>

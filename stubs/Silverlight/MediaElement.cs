@@ -70,7 +70,6 @@ namespace System.Windows.Controls
         public event RoutedEventHandler MediaOpened;
         public event RoutedEventHandler MediaEnded;
         public event EventHandler<ExceptionRoutedEventArgs> MediaFailed;
-        public event RoutedEventHandler CurrentStateChanged;
 
         public void SetSource(Stream stream) { Open(WaveLength(stream)); }
 
@@ -81,10 +80,10 @@ namespace System.Windows.Controls
             Cancel();
             length = mediaLength;
             playedBefore = TimeSpan.Zero;
-            SetState(MediaElementState.Opening);
+            state = MediaElementState.Opening;
             Dispatcher.BeginInvoke(new Action(() =>
             {
-                SetState(MediaElementState.Stopped);
+                state = MediaElementState.Stopped;
                 MediaOpened?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
                 if (AutoPlay) Play();
             }));
@@ -92,7 +91,7 @@ namespace System.Windows.Controls
 
         void Fail()
         {
-            SetState(MediaElementState.Closed);
+            state = MediaElementState.Closed;
             MediaFailed?.Invoke(this, new ExceptionRoutedEventArgs(new Exception("AG_E_NETWORK_ERROR")) { OriginalSource = this });
         }
 
@@ -102,13 +101,13 @@ namespace System.Windows.Controls
             if (state == MediaElementState.Opening) { AutoPlay = true; return; }
             if (length.HasValue && playedBefore >= length.Value) playedBefore = TimeSpan.Zero;
             playedFrom = Dispatcher.Now;
-            SetState(MediaElementState.Playing);
+            state = MediaElementState.Playing;
             long remaining = length.HasValue ? (long)(length.Value - playedBefore).TotalMilliseconds : 0;
             ending = Dispatcher.Schedule(remaining, () =>
             {
                 ending = null;
                 playedBefore = length ?? TimeSpan.Zero;
-                SetState(MediaElementState.Paused);
+                state = MediaElementState.Paused;
                 MediaEnded?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
             });
         }
@@ -118,7 +117,7 @@ namespace System.Windows.Controls
             if (state != MediaElementState.Playing) return;
             playedBefore = Position;
             Cancel();
-            SetState(MediaElementState.Paused);
+            state = MediaElementState.Paused;
         }
 
         public void Stop()
@@ -126,20 +125,13 @@ namespace System.Windows.Controls
             if (state == MediaElementState.Closed || state == MediaElementState.Opening) return;
             Cancel();
             playedBefore = TimeSpan.Zero;
-            SetState(MediaElementState.Stopped);
+            state = MediaElementState.Stopped;
         }
 
         void Cancel()
         {
             ending?.Cancel();
             ending = null;
-        }
-
-        void SetState(MediaElementState s)
-        {
-            if (state == s) return;
-            state = s;
-            CurrentStateChanged?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
         }
 
         /// <summary>A WAV file's length from its RIFF header (byte rate and data chunk size); null for other media.</summary>

@@ -56,13 +56,6 @@ namespace System.Windows
             if (ri < l || b < t) { this = Empty; return; }
             X = l; Y = t; Width = ri - l; Height = b - t;
         }
-        public void Union(Rect r)
-        {
-            if (IsEmpty) { this = r; return; }
-            if (r.IsEmpty) return;
-            double l = Math.Min(X, r.X), t = Math.Min(Y, r.Y), ri = Math.Max(Right, r.Right), b = Math.Max(Bottom, r.Bottom);
-            X = l; Y = t; Width = ri - l; Height = b - t;
-        }
         public static bool operator ==(Rect a, Rect b) { return a.X == b.X && a.Y == b.Y && a.Width == b.Width && a.Height == b.Height; }
         public static bool operator !=(Rect a, Rect b) { return !(a == b); }
         public override bool Equals(object o) { return o is Rect r && r == this; }
@@ -86,13 +79,8 @@ namespace System.Windows
 
     public struct CornerRadius
     {
-        public CornerRadius(double uniform) { TopLeft = TopRight = BottomRight = BottomLeft = uniform; }
-        public CornerRadius(double topLeft, double topRight, double bottomRight, double bottomLeft)
-        { TopLeft = topLeft; TopRight = topRight; BottomRight = bottomRight; BottomLeft = bottomLeft; }
-        public double TopLeft { get; set; }
-        public double TopRight { get; set; }
-        public double BottomRight { get; set; }
-        public double BottomLeft { get; set; }
+        readonly double uniform;
+        public CornerRadius(double uniform) { this.uniform = uniform; }
     }
 
     public enum GridUnitType { Auto, Pixel, Star }

@@ -11,7 +11,6 @@ namespace System.Windows
 {
     public delegate void RoutedEventHandler(object sender, RoutedEventArgs e);
     public delegate void SizeChangedEventHandler(object sender, SizeChangedEventArgs e);
-    public delegate void ExceptionRoutedEventHandler(object sender, ExceptionRoutedEventArgs e);
 
     public class RoutedEventArgs : EventArgs
     {
@@ -63,9 +62,6 @@ namespace System.Windows
         public event MouseButtonEventHandler MouseLeftButtonDown;
         public event MouseButtonEventHandler MouseLeftButtonUp;
         public event MouseEventHandler MouseMove;
-        public event MouseEventHandler MouseEnter;
-        public event MouseEventHandler MouseLeave;
-        public event MouseEventHandler LostMouseCapture;
 
         // ---- the tree ----
 
@@ -97,7 +93,6 @@ namespace System.Windows
             if (this is FrameworkElement fe)
             {
                 if (live) Dispatcher.BeginInvoke(new Action(() => { if (IsLive) fe.RaiseLoaded(); }));
-                else fe.RaiseUnloaded();
             }
             if (!live && Mouse.Captured == this) Mouse.Captured = null;
         }
@@ -124,8 +119,6 @@ namespace System.Windows
             RenderSizeValue = new Size(finalRect.Width, finalRect.Height);
         }
 
-        public void InvalidateMeasure() { LayoutManager.Invalidate(); }
-        public void InvalidateArrange() { LayoutManager.Invalidate(); }
         public void UpdateLayout() { LayoutManager.UpdateLayout(); }
 
         // ---- transforms ----
@@ -198,10 +191,7 @@ namespace System.Windows
             {
                 "Down" => MouseLeftButtonDown,
                 "Up" => MouseLeftButtonUp,
-                "Move" => MouseMove,
-                "Enter" => MouseEnter,
-                "Leave" => MouseLeave,
-                _ => LostMouseCapture,
+                _ => MouseMove,
             };
             if (d == null) return false;
             d.DynamicInvoke(this, e);
@@ -226,7 +216,6 @@ namespace System.Windows
         public static readonly DependencyProperty NameProperty = DependencyProperty.Framework("Name", typeof(string), typeof(FrameworkElement), "", LayoutEffect.None);
         public static readonly DependencyProperty TagProperty = DependencyProperty.Framework("Tag", typeof(object), typeof(FrameworkElement), null, LayoutEffect.None);
         public static readonly DependencyProperty DataContextProperty = DependencyProperty.Framework("DataContext", typeof(object), typeof(FrameworkElement), null, LayoutEffect.None);
-        public static readonly DependencyProperty StyleProperty = DependencyProperty.Framework("Style", typeof(Style), typeof(FrameworkElement), null, LayoutEffect.None);
 
         ResourceDictionary resources;
         Size lastSize;
@@ -243,7 +232,6 @@ namespace System.Windows
         public VerticalAlignment VerticalAlignment { get { return (VerticalAlignment)GetValue(VerticalAlignmentProperty); } set { SetValue(VerticalAlignmentProperty, value); } }
         public string Name { get { return (string)GetValue(NameProperty); } set { SetValue(NameProperty, value); } }
         public object Tag { get { return GetValue(TagProperty); } set { SetValue(TagProperty, value); } }
-        public Style Style { get { return (Style)GetValue(StyleProperty); } set { SetValue(StyleProperty, value); } }
 
         public object DataContext
         {
@@ -271,13 +259,9 @@ namespace System.Windows
         }
 
         public event RoutedEventHandler Loaded;
-        public event RoutedEventHandler Unloaded;
         public event SizeChangedEventHandler SizeChanged;
-        public event EventHandler LayoutUpdated;
 
         internal void RaiseLoaded() { Loaded?.Invoke(this, new RoutedEventArgs { OriginalSource = this }); }
-        internal void RaiseUnloaded() { Unloaded?.Invoke(this, new RoutedEventArgs { OriginalSource = this }); }
-        internal void RaiseLayoutUpdated() { LayoutUpdated?.Invoke(this, EventArgs.Empty); }
 
         internal void CheckSizeChanged()
         {

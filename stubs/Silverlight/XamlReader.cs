@@ -48,16 +48,6 @@ namespace System.Windows.Markup
             public List<object> Stack = new List<object>();
         }
 
-        /// <summary>Builds a XAML string into a new object (no component, no events).</summary>
-        public static object Load(string xaml)
-        {
-            var doc = XDocument.Parse(xaml);
-            var ctx = new Context { Assembly = Assembly.GetExecutingAssembly() };
-            object o = Create(doc.Root, ctx);
-            if (o is FrameworkElement fe) fe.NameScope = ctx.Scope;
-            return o;
-        }
-
         internal static void LoadInto(object component, string xaml, Assembly assembly)
         {
             var doc = XDocument.Parse(xaml);
@@ -165,7 +155,7 @@ namespace System.Windows.Markup
             string key = (string)child.Attribute(XName.Get("Key", XamlNs));
             if (current is IDictionary dict)
             {
-                dict[key ?? (value as Style)?.TargetType?.FullName ?? value.GetType().FullName] = value;
+                dict[key ?? value.GetType().FullName] = value;
                 if (key != null) ctx.Scope.Register(key, value);
             }
             else if (current is IList list && !(value is IList)) list.Add(value);
@@ -231,7 +221,6 @@ namespace System.Windows.Markup
             if (target.IsEnum) return Enum.Parse(target, s, true);
             if (target.IsPrimitive) return Convert.ChangeType(s, target, inv);
             if (target == typeof(Thickness)) { var n = Nums(); return n.Length == 1 ? new Thickness(n[0]) : n.Length == 2 ? new Thickness(n[0], n[1], n[0], n[1]) : new Thickness(n[0], n[1], n[2], n[3]); }
-            if (target == typeof(CornerRadius)) { var n = Nums(); return n.Length == 1 ? new CornerRadius(n[0]) : new CornerRadius(n[0], n[1], n[2], n[3]); }
             if (target == typeof(Point)) { var n = Nums(); return new Point(n[0], n[1]); }
             if (target == typeof(Rect)) { var n = Nums(); return new Rect(n[0], n[1], n[2], n[3]); }
             if (target == typeof(GridLength))
@@ -263,20 +252,5 @@ namespace System.Windows
     public class ResourceDictionary : Dictionary<object, object>
     {
         public bool Contains(object key) { return ContainsKey(key); }
-    }
-
-    public sealed class Setter
-    {
-        public DependencyProperty Property { get; set; }
-        public object Value { get; set; }
-    }
-
-    [Markup.ContentProperty("Setters")]
-    public sealed class Style
-    {
-        public Style() { Setters = new List<Setter>(); }
-        public Style(Type targetType) : this() { TargetType = targetType; }
-        public Type TargetType { get; set; }
-        public List<Setter> Setters { get; private set; }
     }
 }
