@@ -1,7 +1,7 @@
 // Plain stand-in for the Silverlight plug-in's browser network stack: a read from the table server
 // comes back whole, so its stream can be measured and rewound (WebClient's OpenRead result), as the
 // plug-in's was. .NET's WebClient uses it through WebRequest.RegisterPrefix; uploads keep .NET's
-// HttpWebRequest.
+// HttpWebRequest. Bitmaps and media that name the site of origin read through it too.
 using System;
 using System.IO;
 using System.Net;
@@ -25,6 +25,34 @@ namespace System.Windows
         }
 
         public WebRequest Create(Uri uri) { return new Request(uri); }
+
+        /// <summary>Whether a URI names the site of origin or an http address rather than a component.</summary>
+        internal static bool IsRemote(Uri uri)
+        {
+            return uri.IsAbsoluteUri ? uri.Scheme.StartsWith("http") : !uri.OriginalString.Contains(";component/");
+        }
+
+        static Uri Resolve(Uri uri)
+        {
+            if (uri.IsAbsoluteUri) return uri;
+            Uri source = Application.Current?.Host.Source;
+            return source == null ? null : new Uri(source, uri);
+        }
+
+        /// <summary>Reads a site-of-origin or http URI off the table server, answering on the dispatcher.</summary>
+        internal static void Fetch(Uri uri, Action<byte[]> done)
+        {
+            Uri absolute = Resolve(uri);
+            var dispatcher = Threading.Dispatcher.Main;
+            if (absolute == null) { dispatcher.BeginInvoke(() => done(null)); return; }
+            client.GetAsync(absolute).ContinueWith(t =>
+            {
+                byte[] bytes = null;
+                if (t.Status == System.Threading.Tasks.TaskStatus.RanToCompletion && t.Result.IsSuccessStatusCode)
+                    bytes = t.Result.Content.ReadAsByteArrayAsync().Result;
+                dispatcher.BeginInvoke(() => done(bytes));
+            });
+        }
 
         sealed class Request : WebRequest
         {

@@ -245,6 +245,11 @@ namespace System.Windows.Controls
 
         internal virtual Thickness Inset { get { return new Thickness(); } }
 
+        internal static Thickness Sum(Thickness b, Thickness p)
+        {
+            return new Thickness(b.Left + p.Left, b.Top + p.Top, b.Right + p.Right, b.Bottom + p.Bottom);
+        }
+
         internal override IEnumerable<UIElement> VisualChildren
         {
             get { if (SingleChild != null) yield return SingleChild; }
@@ -282,14 +287,7 @@ namespace System.Windows.Controls
         public Thickness Padding { get { return (Thickness)GetValue(PaddingProperty); } set { SetValue(PaddingProperty, value); } }
         public CornerRadius CornerRadius { get { return (CornerRadius)GetValue(CornerRadiusProperty); } set { SetValue(CornerRadiusProperty, value); } }
 
-        internal override Thickness Inset
-        {
-            get
-            {
-                Thickness b = BorderThickness, p = Padding;
-                return new Thickness(b.Left + p.Left, b.Top + p.Top, b.Right + p.Right, b.Bottom + p.Bottom);
-            }
-        }
+        internal override Thickness Inset { get { return Sum(BorderThickness, Padding); } }
 
         internal override bool HitTestCore(Point local) { return (Background != null || BorderBrush != null) && InBounds(local); }
     }
@@ -318,14 +316,7 @@ namespace System.Windows.Controls
 
         public bool Focus() { return true; }
 
-        internal override Thickness Inset
-        {
-            get
-            {
-                Thickness b = BorderThickness, p = Padding;
-                return new Thickness(b.Left + p.Left, b.Top + p.Top, b.Right + p.Right, b.Bottom + p.Bottom);
-            }
-        }
+        internal override Thickness Inset { get { return Sum(BorderThickness, Padding); } }
 
         internal override bool HitTestCore(Point local) { return Background != null && InBounds(local); }
     }

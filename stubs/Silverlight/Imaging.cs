@@ -5,7 +5,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net.Http;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
@@ -106,13 +105,13 @@ namespace System.Windows.Media.Imaging
         void Load(Uri uri)
         {
             Stream local = System.Windows.Resources.ResourceLocator.Open(uri);
-            if (local != null || !Network.IsRemote(uri))
+            if (local != null || !BrowserHttp.IsRemote(uri))
             {
                 if (local == null) { OnDecoded(false); return; }
                 SetSource(local);
                 return;
             }
-            Network.Fetch(uri, bytes =>
+            BrowserHttp.Fetch(uri, bytes =>
             {
                 if (bytes == null) OnDecoded(false);
                 else SetSource(new MemoryStream(bytes));
@@ -137,41 +136,6 @@ namespace System.Windows.Media.Imaging
         public int[] Pixels { get; private set; }
         public void Render(UIElement element, Transform transform) { }
         public void Invalidate() { }
-    }
-}
-
-namespace System.Windows
-{
-    /// <summary>Reads a site-of-origin or http URI off the table server, answering on the dispatcher.</summary>
-    internal static class Network
-    {
-        static readonly HttpClient client = new HttpClient();
-
-        internal static bool IsRemote(Uri uri)
-        {
-            return uri.IsAbsoluteUri ? uri.Scheme.StartsWith("http") : !uri.OriginalString.Contains(";component/");
-        }
-
-        internal static Uri Resolve(Uri uri)
-        {
-            if (uri.IsAbsoluteUri) return uri;
-            Uri source = Application.Current?.Host.Source;
-            return source == null ? null : new Uri(source, uri);
-        }
-
-        internal static void Fetch(Uri uri, Action<byte[]> done)
-        {
-            Uri absolute = Resolve(uri);
-            var dispatcher = Threading.Dispatcher.Main;
-            if (absolute == null) { dispatcher.BeginInvoke(() => done(null)); return; }
-            client.GetAsync(absolute).ContinueWith(t =>
-            {
-                byte[] bytes = null;
-                if (t.Status == System.Threading.Tasks.TaskStatus.RanToCompletion && t.Result.IsSuccessStatusCode)
-                    bytes = t.Result.Content.ReadAsByteArrayAsync().Result;
-                dispatcher.BeginInvoke(() => done(bytes));
-            });
-        }
     }
 }
 

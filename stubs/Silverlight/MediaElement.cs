@@ -59,7 +59,7 @@ namespace System.Windows.Controls
                 if (value == null) return;
                 Stream local = System.Windows.Resources.ResourceLocator.Open(value);
                 if (local != null) { Open(WaveLength(local)); return; }
-                Network.Fetch(value, bytes =>
+                BrowserHttp.Fetch(value, bytes =>
                 {
                     if (bytes == null) Fail();
                     else Open(WaveLength(new MemoryStream(bytes)));
