@@ -15,11 +15,9 @@ namespace Tests
             new ImageReveal.App();
             var dispatcher = Deployment.Current.Dispatcher;
             dispatcher.Attach();
-            string dir = Path.Combine(Path.GetTempPath(), "content-" + Guid.NewGuid().ToString("N"));
-            string saved = Path.Combine(dir, "saved", "ImageReveal");
-            Directory.CreateDirectory(saved);
             byte[] picture = Png.Bytes(64, 32, filler: 100);
-            File.WriteAllBytes(Path.Combine(saved, "cat.photo.png"), picture);
+            string dir = Files.Folder(("saved/ImageReveal/cat.photo.png", picture));
+            string saved = Path.Combine(dir, "saved", "ImageReveal");
             try
             {
                 using (var server = new TableServer.Server(dir, 12389))

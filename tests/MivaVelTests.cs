@@ -35,13 +35,7 @@ namespace Probe
         /// <summary>Serves the files (paths under the content folder), starts the program as the plug-in does on a 1024x768 screen, runs the test.</summary>
         public static void Run(Action<App> test, params (string Path, byte[] Bytes)[] files)
         {
-            string dir = Path.Combine(Path.GetTempPath(), "content-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            foreach (var f in files)
-            {
-                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(dir, f.Path)));
-                File.WriteAllBytes(Path.Combine(dir, f.Path), f.Bytes);
-            }
+            string dir = Tests.Files.Folder(files);
             try
             {
                 using (var server = new TableServer.Server(dir, Port))
@@ -138,20 +132,6 @@ namespace Tests
             Assert.Equal((96.0, 1024.0, 672.0), (back.MapPoint(new Point(0, 0)).Y, Math.Round(corner.X, 9), Math.Round(corner.Y, 9)));
         }
 
-        static byte[] Text(string s) { return Encoding.UTF8.GetBytes(s); }
-
-        /// <summary>A silent 8 kHz 8-bit mono WAV of the given length.</summary>
-        static byte[] Wav(int milliseconds)
-        {
-            int data = 8 * milliseconds;
-            var s = new MemoryStream();
-            var w = new BinaryWriter(s);
-            w.Write(Encoding.ASCII.GetBytes("RIFF")); w.Write(36 + data); w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
-            w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(8000); w.Write((short)1); w.Write((short)8);
-            w.Write(Encoding.ASCII.GetBytes("data")); w.Write(data); w.Write(new byte[data]);
-            return s.ToArray();
-        }
-
         [Fact]
         public void LocalizedStringsComeFromTheTableServerForTheTableLocale()
         {
@@ -170,8 +150,8 @@ namespace Tests
                     Assert.Equal("Dites \"oui\"", TableManager.GetLocalizedString("Say \"yes\""));
                     Assert.Equal("Goodbye", TableManager.GetLocalizedString("Goodbye"));
                 },
-                ("Plugins/Probe/fr/application.strings", Text("// Probe\n\"Hello\" = \"Bonjour\"\n\"Say \\\"yes\\\"\" = \"Dites \\\"oui\\\"\"\nnot a pair\n")),
-                ("Plugins/Probe/en/application.strings", Text("\"Hello\" = \"Hi\"\n")));
+                ("Plugins/Probe/fr/application.strings", Files.Text("// Probe\n\"Hello\" = \"Bonjour\"\n\"Say \\\"yes\\\"\" = \"Dites \\\"oui\\\"\"\nnot a pair\n")),
+                ("Plugins/Probe/en/application.strings", Files.Text("\"Hello\" = \"Hi\"\n")));
             }
             finally
             {
@@ -211,8 +191,8 @@ namespace Tests
                 Assert.NotNull(loaded["object from missing.xml"].Error);
             },
             ("saved/Probe/cat.png", Png.Bytes(64, 32, filler: 100)),
-            ("saved/Probe/ding.wav", Wav(500)),
-            ("saved/Probe/config.xml", Text("<Settings><Title>Coins</Title><Rounds>3</Rounds></Settings>")));
+            ("saved/Probe/ding.wav", Files.Wav(500)),
+            ("saved/Probe/config.xml", Files.Text("<Settings><Title>Coins</Title><Rounds>3</Rounds></Settings>")));
         }
     }
 }

@@ -7,40 +7,19 @@ namespace Tests
 {
     public class ProgramTests
     {
+        /// <summary>A content folder with the files under saved/.</summary>
         static string Content(params (string Path, byte[] Bytes)[] files)
         {
-            string dir = Path.Combine(Path.GetTempPath(), "content-" + Path.GetRandomFileName());
-            foreach (var f in files)
-            {
-                string path = Path.Combine(dir, "saved", f.Path);
-                Directory.CreateDirectory(Path.GetDirectoryName(path));
-                File.WriteAllBytes(path, f.Bytes);
-            }
-            return dir;
-        }
-
-        static byte[] Text(string s) { return System.Text.Encoding.UTF8.GetBytes(s); }
-
-        /// <summary>A silent WAV of the given length: 16-bit mono at 22050 Hz.</summary>
-        static byte[] Wav(int ms)
-        {
-            int data = 22050 * 2 * ms / 1000;
-            byte[] wav = new byte[44 + data];
-            Text("RIFF").CopyTo(wav, 0);
-            Text("WAVEfmt ").CopyTo(wav, 8);
-            new byte[] { 16, 0, 0, 0, 1, 0, 1, 0, 0x22, 0x56, 0, 0, 0x44, 0xAC, 0, 0, 2, 0, 16, 0 }.CopyTo(wav, 16);
-            Text("data").CopyTo(wav, 36);
-            System.BitConverter.GetBytes(data).CopyTo(wav, 40);
-            return wav;
+            return Files.Folder(files.Select(f => ("saved/" + f.Path, f.Bytes)).ToArray());
         }
 
         [Fact]
         public void PaintStepsThroughItsBackgroundsWithTheToolbar()
         {
             string content = Content(
-                ("Paint/config.xml", Text("<TableApplication><Instructions audioMode=\"File\" audioContent=\"intro.wav\">Colour it in.</Instructions><Backgrounds>" +
+                ("Paint/config.xml", Files.Text("<TableApplication><Instructions audioMode=\"File\" audioContent=\"intro.wav\">Colour it in.</Instructions><Backgrounds>" +
                     "<Background Path=\"one.png\" /><Background Path=\"two.png\" /><Background Path=\"missing.png\" /></Backgrounds></TableApplication>")),
-                ("Paint/one.png", Png.Bytes(1024, 768)), ("Paint/two.png", Png.Bytes(800, 600)), ("Paint/intro.wav", Wav(2000)));
+                ("Paint/one.png", Png.Bytes(1024, 768)), ("Paint/two.png", Png.Bytes(800, 600)), ("Paint/intro.wav", Files.Wav(2000)));
             using (var host = new HostProcess("Paint", content))
             {
                 host.Send("wait 1000");
@@ -71,12 +50,12 @@ namespace Tests
         public void MediaScattersDraggableItemsThatPlayTheirAudio()
         {
             string content = Content(
-                ("Media/config.xml", Text("<TableApplication name=\"Media\" version=\"2.5\" background=\"back.png\">" +
+                ("Media/config.xml", Files.Text("<TableApplication name=\"Media\" version=\"2.5\" background=\"back.png\">" +
                     "<Instructions>Move them.</Instructions><ArrayOfFileXML>" +
                     "<FileXML audioMode=\"File\" audioContent=\"a.wav\"><FileName>a.png</FileName></FileXML>" +
                     "<FileXML><FileName>b.png</FileName></FileXML><FileXML><FileName>c.wmv</FileName></FileXML></ArrayOfFileXML></TableApplication>")),
                 ("Media/back.png", Png.Bytes(1024, 768)), ("Media/a.png", Png.Bytes(200, 150)), ("Media/b.png", Png.Bytes(150, 200)),
-                ("Media/a.wav", Wav(500)));
+                ("Media/a.wav", Files.Wav(500)));
             using (var host = new HostProcess("Media", content))
             {
                 host.Send("wait 1000");

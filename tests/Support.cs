@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Text;
 
 namespace ImageReveal
 {
@@ -24,5 +26,36 @@ namespace Tests
         }
 
         public static MemoryStream Stream(int width, int height) { return new MemoryStream(Bytes(width, height)); }
+    }
+
+    static class Files
+    {
+        public static byte[] Text(string s) { return Encoding.UTF8.GetBytes(s); }
+
+        /// <summary>A silent 8 kHz 8-bit mono WAV of the given length.</summary>
+        public static byte[] Wav(int milliseconds)
+        {
+            int data = 8 * milliseconds;
+            var s = new MemoryStream();
+            var w = new BinaryWriter(s);
+            w.Write(Encoding.ASCII.GetBytes("RIFF")); w.Write(36 + data); w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
+            w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(8000); w.Write((short)1); w.Write((short)8);
+            w.Write(Encoding.ASCII.GetBytes("data")); w.Write(data); w.Write(new byte[data]);
+            return s.ToArray();
+        }
+
+        /// <summary>A new content folder holding the files (paths under it).</summary>
+        public static string Folder(params (string Path, byte[] Bytes)[] files)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "content-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            foreach (var f in files)
+            {
+                string path = Path.Combine(dir, f.Path);
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                File.WriteAllBytes(path, f.Bytes);
+            }
+            return dir;
+        }
     }
 }
