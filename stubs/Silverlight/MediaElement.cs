@@ -34,8 +34,8 @@ namespace System.Windows.Controls
         public bool IsMuted { get; set; }
         public double Volume { get { return (double)GetValue(VolumeProperty); } set { SetValue(VolumeProperty, value); } }
         public Stretch Stretch { get; set; }
-        public int NaturalVideoWidth { get { return 0; } }
-        public int NaturalVideoHeight { get { return 0; } }
+        public int NaturalVideoWidth { get; private set; }
+        public int NaturalVideoHeight { get; private set; }
         public MediaElementState CurrentState { get { return state; } }
         public Duration NaturalDuration { get { return length.HasValue ? new Duration(length.Value) : Duration.Automatic; } }
 
@@ -58,11 +58,11 @@ namespace System.Windows.Controls
                 source = value;
                 if (value == null) return;
                 Stream local = System.Windows.Resources.ResourceLocator.Open(value);
-                if (local != null) { Open(WaveLength(local)); return; }
+                if (local != null) { Open(Length(local)); return; }
                 BrowserHttp.Fetch(value, bytes =>
                 {
                     if (bytes == null) Fail();
-                    else Open(WaveLength(new MemoryStream(bytes)));
+                    else Open(Length(new MemoryStream(bytes)));
                 });
             }
         }
@@ -71,7 +71,16 @@ namespace System.Windows.Controls
         public event RoutedEventHandler MediaEnded;
         public event EventHandler<ExceptionRoutedEventArgs> MediaFailed;
 
-        public void SetSource(Stream stream) { Open(WaveLength(stream)); }
+        public void SetSource(Stream stream) { Open(Length(stream)); }
+
+        /// <summary>A Windows Media file's length and video size from its header, else a WAV file's length.</summary>
+        TimeSpan? Length(Stream s)
+        {
+            if (!AsfHeader.Read(s, out TimeSpan? length, out int width, out int height)) return WaveLength(s);
+            NaturalVideoWidth = width;
+            NaturalVideoHeight = height;
+            return length;
+        }
 
         public void SetSource(MediaStreamSource mediaStreamSource) { Open(mediaStreamSource.MediaDuration); }
 
