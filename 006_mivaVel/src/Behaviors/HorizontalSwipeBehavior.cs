@@ -349,6 +349,9 @@ namespace mivaVel.Behaviors
 
             AssociatedObject.TranslateTransformUpdated += FrameworkElement_TranslateTransformInvalidated;
             AssociatedObject.InteractiveTransformAnimated += FrameworkElement_InteractiveTransformAnimated;
+            TouchInputManager.AddTouchContactDownHandler(m_element, FrameworkElement_TouchContactDown);
+            TouchInputManager.AddTouchContactMoveHandler(m_element, FrameworkElement_TouchContactMove);
+            TouchInputManager.AddTouchContactUpHandler(m_element, FrameworkElement_TouchContactUp);
         }
 
         /// <summary>
@@ -358,6 +361,9 @@ namespace mivaVel.Behaviors
         {
             AssociatedObject.TranslateTransformUpdated -= FrameworkElement_TranslateTransformInvalidated;
             AssociatedObject.InteractiveTransformAnimated -= FrameworkElement_InteractiveTransformAnimated;
+            TouchInputManager.RemoveTouchContactDownHandler(m_element, FrameworkElement_TouchContactDown);
+            TouchInputManager.RemoveTouchContactMoveHandler(m_element, FrameworkElement_TouchContactMove);
+            TouchInputManager.RemoveTouchContactUpHandler(m_element, FrameworkElement_TouchContactUp);
             m_element = null;
         }
 

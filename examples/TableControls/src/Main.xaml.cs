@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -26,6 +28,7 @@ namespace TableControls
         private SwipeableBorder m_pages = new SwipeableBorder();
         private TextBlock m_pageText = new TextBlock { Text = Pages[0], FontSize = 24 };
         private int m_page;
+        private List<string> m_shown = new List<string>();
 
         public Main()
         {
@@ -48,7 +51,10 @@ namespace TableControls
             m_pages.SwipeGesture += Pages_SwipeGesture;
             m_pages.SwipeAnimationComplete += Pages_SwipeAnimationComplete;
             m_pages.SwipeAborted += (s, e) => Show("SwipeAborted");
-            Place(m_pages, 100, 60);
+            // The pages are swiped within their own frame: a finger that leaves it ends the swipe.
+            var frame = new Canvas { Width = 300, Height = 150 };
+            frame.Children.Add(m_pages);
+            Place(frame, 100, 60);
             m_shell.TableToolbar.IsNextButtonEnabled = true;
             m_shell.TableToolbar.IsPreviousButtonEnabled = true;
             m_shell.TableToolbar.NextButtonClick += (s, e) => m_pages.AnimateSwipeLeft();
@@ -96,12 +102,12 @@ namespace TableControls
                 {
                     video.Width = 200;
                     video.Height = 150;
-                    Place(new DraggableVideo(new Point(750, 60), new Size(200, 150), 0, video, false, 1, 1), 0, 0);
+                    Place(new DraggableVideo(new Point(), new Size(200, 150), 0, video, false, 1, 1), 750, 60);
                 }
             };
             content.LoadVideo("clip.wmv");
 
-            m_shell.TableEffectControl.PlayInstruction("Try each control.");
+            m_shell.TableEffectControl.PlayInstruction("Try them.");
         }
 
         private void Pages_SwipeGesture(object sender, HorizontalSwipeBehavior.SwipeEventArg e)
@@ -128,23 +134,18 @@ namespace TableControls
 
         private void Place(UIElement element, double left, double top)
         {
-            var interactive = element as DraggableBorder;
-            if (interactive != null)
-            {
-                interactive.TranslateTransform.X += left;
-                interactive.TranslateTransform.Y += top;
-            }
-            else
-            {
-                Canvas.SetLeft(element, left);
-                Canvas.SetTop(element, top);
-            }
+            Canvas.SetLeft(element, left);
+            Canvas.SetTop(element, top);
             m_board.Children.Add(element);
         }
 
+        /// <summary>
+        /// The Events line holds the last three events.
+        /// </summary>
         private void Show(string what)
         {
-            m_events.Text += " " + what;
+            m_shown.Add(what);
+            m_events.Text = "Events: " + string.Join(", ", m_shown.Skip(Math.Max(0, m_shown.Count - 3)));
         }
 
         private static byte[] Bytes(string path)
