@@ -131,11 +131,25 @@ namespace System.Windows.Media.Imaging
         }
 
         public WriteableBitmap(UIElement element, Transform transform)
-            : this((int)element.RenderSize.Width, (int)element.RenderSize.Height) { }
+            : this((int)element.RenderSize.Width, (int)element.RenderSize.Height) { Render(element, transform); }
+
+        /// <summary>Nothing is drawn: the bitmap keeps the first text found in what it rendered, for `tree`.</summary>
+        string text;
 
         public int[] Pixels { get; private set; }
-        public void Render(UIElement element, Transform transform) { }
+        public void Render(UIElement element, Transform transform) { text = TextOf(element) ?? text; }
         public void Invalidate() { }
+
+        static string TextOf(UIElement e)
+        {
+            if (e is System.Windows.Controls.TextBlock t) return t.Text;
+            if (e is System.Windows.Controls.Image i && i.Source is WriteableBitmap w) return w.text;
+            foreach (var c in e.VisualChildren)
+                if (TextOf(c) is string s) return s;
+            return null;
+        }
+
+        public override string ToString() { return "WriteableBitmap " + PixelWidth + "x" + PixelHeight + (text != null ? " \"" + text + "\"" : ""); }
     }
 }
 

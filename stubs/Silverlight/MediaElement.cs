@@ -173,6 +173,9 @@ namespace System.Windows.Controls
             finally { if (s.CanSeek) s.Position = 0; }
         }
 
+        /// <summary>A video's frame takes hits; a sound has none.</summary>
+        internal override bool HitTestCore(Point local) { return NaturalVideoWidth > 0 && InBounds(local); }
+
         public override string ToString() { return source?.OriginalString ?? "MediaElement"; }
     }
 }
