@@ -437,9 +437,9 @@ namespace AdditionPlus
                     denominationAudioContent = m_question.DenominationAudioContent[audioIndex];
                 }
                 
-                // The clone dragged onto the picture uses the AssetPack style, while the one shown
-                // in the edge panel uses the Lite style. Both have bounds keeping off, so they can
-                // be dropped outside the canvas and then faded.
+                // The piece shown in the edge panel uses the AssetPack style (a stack), while the
+                // clone dragged onto the picture uses the Lite style (one coin). Both have bounds
+                // keeping off, so they can be dropped outside the canvas and then faded.
                 TouchCloner tc = new TouchCloner(new DraggableDenomination(i, m_question.QuestionType, DenominationStyle.AssetPack, denominationAudioMode, denominationAudioContent) { IsStayInBoundsEnabled = false });
                 tc.Source = new DraggableDenomination(i, m_question.QuestionType, DenominationStyle.Lite, denominationAudioMode, denominationAudioContent); 
                 ((DraggableDenomination)tc.Source).IsStayInBoundsEnabled = false;

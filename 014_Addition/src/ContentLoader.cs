@@ -19,6 +19,7 @@ namespace Addition
         CNY,
         Block,
         Fingers,
+        Pennies = CAD,
     }
 
     public class ContentLoader

@@ -2,6 +2,7 @@
 // creates <App>.App by name as the plug-in does, raises Startup with the init params, and then runs
 // the dispatcher while it reads commands from standard input, one a line, until `quit` or the end:
 //   down X Y | move X Y | up X Y | tap X Y | drag X1 Y1 X2 Y2   the mouse, in root coordinates
+//   finger ID down X Y | finger ID move X Y | finger ID up X Y   one finger of several on the table
 //   pick FILE...                                                 the files the next OpenFileDialog returns
 //   wait MS                                                      let time pass
 //   tree                                                         the screen as text
@@ -22,6 +23,9 @@ namespace Host
 {
     internal static class Program
     {
+        /// <summary>The table's touch surface (stand-in), for the `finger` command.</summary>
+        static TableTouchDevice s_surface;
+
         static int Main(string[] args)
         {
             if (args.Length == 0)
@@ -64,6 +68,7 @@ namespace Host
                 Type type = Assembly.Load(appName).GetType(appName + ".App", true);
                 var app = (Application)Activator.CreateInstance(type);
                 PluginHost.Start(app, new Uri("http://localhost:" + port + "/Plugins/" + appName + "/" + appName + ".xap"), initParams, width, height);
+                s_surface = TableTouchDevice.Register();
                 Run(Deployment.Current.Dispatcher);
                 PluginHost.Stop(app);
             }
@@ -122,6 +127,11 @@ namespace Host
                     }
                     dispatcher.Run(20);
                     Mouse.Up(to);
+                    break;
+                case "finger":
+                    if (s_surface != null && (w[2] == "down" || w[2] == "move" || w[2] == "up"))
+                        s_surface.Finger(int.Parse(w[1], CultureInfo.InvariantCulture), w[2], new Point(N(3), N(4)));
+                    else Console.Error.WriteLine("Unknown command: " + command);
                     break;
                 case "pick": OpenFileDialog.Pick(command.Substring(4).Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries)); break;
                 case "wait": dispatcher.Run((int)N(1)); break;

@@ -8,6 +8,8 @@ namespace mivaVel.Denominations.Controls
     public enum DenominationStyle
     { 
         Single,
-        Collection
+        Collection,
+        Lite = Single,
+        AssetPack = Collection,
     }
 }
