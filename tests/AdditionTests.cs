@@ -105,6 +105,24 @@ namespace Tests
                 Assert.Equal(2, Table.Count(host.Tree(), "text=\"Make 70 cents.\""));
             }
         }
+
+        [Fact]
+        public void AQuestionShownAgainWithinTheHoldStartsOver()
+        {
+            using (var host = new HostProcess("AdditionPlus", Content()))
+            {
+                var (strip, next, previous) = Start(host);
+                Table.Drag(strip[0], 450, 400, host);
+                Table.Drag(strip[1], 560, 400, host);
+                host.Send($"tap {next.X} {next.Y}");
+                host.Send($"tap {previous.X} {previous.Y}");
+                host.Send("wait 2500");
+                var tree = host.Tree();
+                Assert.Equal(2, Table.Count(tree, "text=\"Make 35 cents.\""));
+                Assert.Equal(3, Table.Count(tree, "text=\"$0.00\""));
+                Assert.DoesNotContain(tree, l => l.Contains(Table.Compliment));
+            }
+        }
     }
 
     public class AdditionTests

@@ -93,12 +93,13 @@ namespace AdditionPlus
         }
 
         /// <summary>
-        /// Clears the completed flag, the running total and every QuestionCompleted and
-        /// AnswerUpdated subscriber. Callers must subscribe again after a reset if they still want
-        /// those events.
+        /// Stops the two-second hold and clears the completed flag, the running total and every
+        /// QuestionCompleted and AnswerUpdated subscriber. Callers must subscribe again after a
+        /// reset if they still want those events.
         /// </summary>
         public void Reset()
         {
+            m_AnswerTimer.Stop();
             m_bIsQuestionCompleted = false;
             // Assigning null from inside the class drops all handlers at once, not just one.
             QuestionCompleted = null;
