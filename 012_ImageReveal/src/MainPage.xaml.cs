@@ -595,7 +595,7 @@ namespace ImageReveal
         /// </summary>
         private void displayStatusMessage(string messageText, long displayFor, MessageAlert.messageType messageType)
         {
-            var message = new MessageAlert(messageText, messageType, displayFor);
+            var message = new MessageAlert(messageText, (int)messageType, displayFor);
 
             if (lastMessage == null || lastMessage.IsClosed)
             {

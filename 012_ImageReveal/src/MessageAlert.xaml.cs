@@ -11,6 +11,9 @@ namespace ImageReveal
         /// Set once the window has closed; it is never reset.
         /// </summary>
         private bool _isclosed;
+
+        /// <summary>The kinds of message: a notification closes on its timer, an error waits for OK.</summary>
+        public enum messageType { NOTIFICATION = 1, ERROR = 2 }
         private MessageAlert _nextWindow;
 
         public bool IsClosed

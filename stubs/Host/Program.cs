@@ -3,6 +3,8 @@
 // the dispatcher while it reads commands from standard input, one a line, until `quit` or the end:
 //   down X Y | move X Y | up X Y | tap X Y | drag X1 Y1 X2 Y2   the mouse, in root coordinates
 //   pick FILE...                                                 the files the next OpenFileDialog returns
+//   type NAME TEXT                                               a text box's text, as typed ("focused": the one with the focus)
+//   answer ok|cancel                                             the next MessageBox's answer
 //   wait MS                                                      let time pass
 //   tree                                                         the screen as text
 // Usage: Host <App> [--content DIR] [--port N] [--size WxH] [--init k=v,...]
@@ -124,6 +126,11 @@ namespace Host
                     Mouse.Up(to);
                     break;
                 case "pick": OpenFileDialog.Pick(command.Substring(4).Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries)); break;
+                case "type":
+                    string[] typed = command.Split(' ', 3);
+                    TextBox.Type(typed[1], typed.Length > 2 ? typed[2] : "");
+                    break;
+                case "answer": MessageBox.Answer(w.Length > 1 && w[1] == "ok"); break;
                 case "wait": dispatcher.Run((int)N(1)); break;
                 case "tree": Console.Out.Write(PluginHost.Tree()); Console.Out.WriteLine("."); break;
                 default: Console.Error.WriteLine("Unknown command: " + command); break;

@@ -314,7 +314,12 @@ namespace System.Windows.Controls
         public FontWeight FontWeight { get { return (FontWeight)GetValue(FontWeightProperty); } set { SetValue(FontWeightProperty, value); } }
         public bool IsEnabled { get { return (bool)GetValue(IsEnabledProperty); } set { SetValue(IsEnabledProperty, value); } }
 
-        public bool Focus() { return true; }
+        public event RoutedEventHandler GotFocus;
+        public event RoutedEventHandler LostFocus;
+
+        public bool Focus() { return FocusTracker.Focus(this); }
+
+        internal void RaiseFocus(bool got) { (got ? GotFocus : LostFocus)?.Invoke(this, new RoutedEventArgs { OriginalSource = this }); }
 
         internal override Thickness Inset { get { return Sum(BorderThickness, Padding); } }
 

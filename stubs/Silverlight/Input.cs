@@ -64,6 +64,7 @@ namespace System.Windows.Input
             e.OriginalSource = target;
             try
             {
+                if (name == "Down") Controls.FocusTracker.Press(target);
                 for (UIElement el = target; el != null && !e.Handled; el = el.VisualParent)
                 {
                     el.RaiseMouse(name, e);

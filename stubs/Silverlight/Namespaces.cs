@@ -14,3 +14,8 @@ namespace System.Windows.Automation.Peers
 {
     public abstract class AutomationPeer : DependencyObject { }
 }
+
+namespace System.Windows.Printing
+{
+    public sealed class PrintDocument { }
+}

@@ -50,8 +50,11 @@ namespace Silverlight.Hosting
             sb.AppendFormat(inv, " ({0:0},{1:0} {2:0}x{3:0})", b.X, b.Y, b.Width, b.Height);
             if (e.Visibility != Visibility.Visible) sb.Append(" collapsed");
             if (e.Opacity != 1) sb.AppendFormat(inv, " opacity={0:0.##}", e.Opacity);
+            if (e is Control ctl && !ctl.IsEnabled) sb.Append(" disabled");
+            if (e is System.Windows.Controls.Primitives.ToggleButton tb && tb.IsChecked == true) sb.Append(" checked");
             switch (e)
             {
+                case TextBox x: sb.Append(" text=\"").Append(x.Text.Replace("\n", "\\n")).Append('"'); break;
                 case TextBlock t: sb.Append(" text=\"").Append(t.Text.Replace("\n", "\\n")).Append('"'); break;
                 case Image i when i.Source != null: sb.Append(" image=").Append(i.Source); break;
                 case Shape sh when sh.Fill != null: sb.Append(" fill=").Append(sh.Fill); break;

@@ -261,6 +261,12 @@ namespace System.Windows
         public event RoutedEventHandler Loaded;
         public event SizeChangedEventHandler SizeChanged;
 
+        internal override void OnValueChanged(DependencyProperty dp, object oldValue, object newValue)
+        {
+            base.OnValueChanged(dp, oldValue, newValue);
+            Data.BindingOperations.Changed(this, dp, newValue);
+        }
+
         internal void RaiseLoaded() { Loaded?.Invoke(this, new RoutedEventArgs { OriginalSource = this }); }
 
         internal void CheckSizeChanged()

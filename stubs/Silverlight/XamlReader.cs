@@ -2,7 +2,7 @@
 // Elements become objects of their types, attributes are converted to the properties' types (attached
 // properties too), property elements and content properties take children, x:Name goes into the
 // component's name scope, x:Key into resources, event attributes bind to the component's methods,
-// and {StaticResource}, and {x:Null} are understood.
+// and {StaticResource}, {x:Null}, {Binding} and DataTemplate are understood.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -85,6 +85,15 @@ namespace System.Windows.Markup
         {
             Type t = ResolveType(e.Name, ctx.Assembly);
             if (t == typeof(string)) return e.Value;
+            if (t == typeof(DataTemplate))
+            {
+                // The content is made anew from the XAML each time; its handlers stay the component's.
+                XElement content = e.Elements().First();
+                var template = new DataTemplate { Create = () => Create(content, new Context { Component = ctx.Component, Assembly = ctx.Assembly }) };
+                string key = (string)e.Attribute(XName.Get("Name", XamlNs));
+                if (key != null) ctx.Scope.Register(key, template);
+                return template;
+            }
             object o = Activator.CreateInstance(t);
             Fill(o, e, ctx);
             return o;
@@ -184,6 +193,18 @@ namespace System.Windows.Markup
             }
             PropertyInfo p = t.GetProperty(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.FlattenHierarchy);
             if (p == null) throw new XamlParseException("No property " + name + " on " + t.Name);
+            if (text.StartsWith("{Binding"))
+            {
+                var binding = Data.Binding.Parse(text);
+                if (p.PropertyType == typeof(Data.Binding)) p.SetValue(o, binding);
+                else
+                {
+                    DependencyProperty dp = null;
+                    for (Type b = t; dp == null && b != null; b = b.BaseType) dp = DependencyProperty.Find(b, name);
+                    Data.BindingOperations.Set((FrameworkElement)o, dp, binding);
+                }
+                return;
+            }
             p.SetValue(o, Value(text, p.PropertyType, ctx));
         }
 

@@ -1,0 +1,60 @@
+// Plain stand-in for the Silverlight runtime: a text box holds its text and raises TextChanged when it
+// changes; the host types into it (TextBox.Type). Its size comes from its text as a TextBlock's does.
+using System;
+using System.Linq;
+
+namespace System.Windows.Controls
+{
+    public delegate void TextChangedEventHandler(object sender, TextChangedEventArgs e);
+
+    public class TextChangedEventArgs : RoutedEventArgs { }
+
+    public class TextBox : Control
+    {
+        public static readonly DependencyProperty TextProperty = DependencyProperty.Framework("Text", typeof(string), typeof(TextBox), "");
+        public static readonly DependencyProperty TextWrappingProperty = DependencyProperty.Framework("TextWrapping", typeof(TextWrapping), typeof(TextBox), TextWrapping.NoWrap);
+
+        public string Text { get { return (string)GetValue(TextProperty); } set { SetValue(TextProperty, value ?? ""); } }
+        public TextWrapping TextWrapping { get { return (TextWrapping)GetValue(TextWrappingProperty); } set { SetValue(TextWrappingProperty, value); } }
+        public bool AcceptsReturn { get; set; }
+        public string SelectedText { get; private set; } = "";
+
+        public event TextChangedEventHandler TextChanged;
+
+        public void SelectAll() { SelectedText = Text; }
+
+        internal override void OnValueChanged(DependencyProperty dp, object oldValue, object newValue)
+        {
+            base.OnValueChanged(dp, oldValue, newValue);
+            if (dp == TextProperty) TextChanged?.Invoke(this, new TextChangedEventArgs { OriginalSource = this });
+        }
+
+        protected override Size MeasureOverride(Size availableSize)
+        {
+            var measure = new TextBlock { Text = Text, FontSize = FontSize, TextWrapping = TextWrapping };
+            measure.Measure(availableSize);
+            return new Size(measure.DesiredSize.Width + 8, Math.Max(measure.DesiredSize.Height, FontSize * 1.2) + 8);
+        }
+
+        internal override bool HitTestCore(Point local) { return InBounds(local); }
+
+        /// <summary>The host's way in: the text box of this x:Name that shows (or, for "focused", the one with the focus) gets the text as typed.</summary>
+        public static bool Type(string name, string text)
+        {
+            TextBox box = name == "focused" ? FocusTracker.Focused as TextBox
+                : Find(Application.Current?.RootVisual).LastOrDefault(b => b.Name == name);
+            if (box == null) return false;
+            FocusTracker.Move(box);
+            box.Text = text;
+            return true;
+        }
+
+        static System.Collections.Generic.IEnumerable<TextBox> Find(UIElement e)
+        {
+            if (e == null || e.Visibility != Visibility.Visible) yield break;
+            if (e is TextBox t) yield return t;
+            foreach (var c in e.VisualChildren)
+                foreach (var f in Find(c)) yield return f;
+        }
+    }
+}
