@@ -14,9 +14,9 @@ namespace Tests
 
         static int nextPort = 20000 + Environment.ProcessId % 10000;
 
-        public HostProcess(string app, string content)
+        public HostProcess(string app, string content, int port = 0)
         {
-            int port = nextPort++;
+            if (port == 0) port = nextPort++;
             string bin = AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
             string framework = Path.GetFileName(bin), configuration = Path.GetFileName(Path.GetDirectoryName(bin));
             string root = bin;

@@ -1,0 +1,139 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>ImageReveal, the authoring tool, started by the host on a copy of its shipped content; 001 reads and saves at port 12389.</summary>
+    public class ImageRevealTests
+    {
+        sealed class Tool : IDisposable
+        {
+            readonly HostProcess host;
+            public readonly string Dir;
+            public List<string> Screen;
+
+            public Tool(string dir = null)
+            {
+                if (dir == null)
+                {
+                    string root = AppContext.BaseDirectory;
+                    while (!File.Exists(Path.Combine(root, "Table.slnx"))) root = Path.GetDirectoryName(root);
+                    string from = Path.Combine(root, "content", "saved", "ImageReveal");
+                    dir = Files.Folder(Directory.GetFiles(from).Select(f => ("saved/ImageReveal/" + Path.GetFileName(f), File.ReadAllBytes(f))).ToArray());
+                }
+                Dir = dir;
+                host = new HostProcess("ImageReveal", dir, 12389);
+                Send("wait 1500");
+            }
+
+            public void Send(string command) { host.Send(command); }
+
+            public List<string> Tree(int wait = 300)
+            {
+                Send("wait " + wait);
+                return Screen = host.Tree();
+            }
+
+            public string Line(string contains, int nth = 0) { return Screen.Where(l => l.Contains(contains)).ElementAt(nth); }
+
+            public void Tap(string contains, int nth = 0, int times = 1)
+            {
+                var c = HostProcess.Centre(Line(contains, nth));
+                for (int i = 0; i < times; i++) Send($"tap {c.X} {c.Y}");
+            }
+
+            public string Saved(string file) { return File.ReadAllText(Path.Combine(Dir, "saved", "ImageReveal", file)); }
+
+            public void Dispose() { host.Dispose(); }
+        }
+
+        [Fact]
+        public void ListsTheContentInItsTabsAndPreviewsAQuestion()
+        {
+            using (var tool = new Tool())
+            {
+                tool.Tree();
+                Assert.Contains(tool.Screen, l => l.Contains("text=\"owl.png\""));
+                Assert.Contains(tool.Screen, l => l.Contains("text=\"Boat\""));
+
+                tool.Tap("text=\"Questions\"");
+                tool.Tree();
+                Assert.Contains("checked", tool.Line("CheckBox", 0));
+                Assert.DoesNotContain("checked", tool.Line("CheckBox", 1));
+                tool.Tap("text=\"Shapes\"");
+                tool.Tree();
+                Assert.Contains(tool.Screen, l => l.Contains("text=\"How many sides has a triangle?\""));
+                Assert.DoesNotContain(tool.Screen, l => l.Contains("Which animal barks?"));
+
+                tool.Tap("text=\"Configuration\"");
+                tool.Tree(500);
+                Assert.Contains("text=\"Tap the tiles", tool.Line("#InstructionsText"));
+                Assert.Contains("text=\"Background 2\"", tool.Screen[tool.Screen.FindIndex(l => l.Contains("#AnswerOptions")) + 2]);
+                Assert.Contains(tool.Screen, l => l.Contains("MediaElement") && l.Contains("media=Stopped"));
+
+                // The preview shows the selected question on the chosen background.
+                tool.Tap("text=\"Preview\"");
+                tool.Tree();
+                Assert.Contains("background=ImageBrush Resources/background2.png", tool.Line("#MainCanvas"));
+                Assert.Contains("text=\"How many sides has a triangle?\"", tool.Line("#PreviewTextQuestion"));
+                Assert.Contains("text=\"Three\"", tool.Line("#PreviewAnswerB"));
+            }
+        }
+
+        [Fact]
+        public void AddsEditsAndRemovesHiddenImagesAndSavesThem()
+        {
+            using (var tool = new Tool())
+            {
+                string kite = Path.Combine(tool.Dir, "kite.png");
+                File.WriteAllBytes(kite, Png.Bytes(300, 200, filler: 50));
+                tool.Tree();
+                tool.Tap("#cmdAddRevealImage");
+                tool.Tree();
+                tool.Send("pick " + kite);
+                tool.Tap("#ChangeImage");
+                tool.Send("type AnswerA Kite");
+                tool.Send("type AnswerB Plane");
+                tool.Send("type AnswerC Bird");
+                tool.Tap("#BOption");
+                tool.Tap("#OKButton");
+                tool.Tree(500);
+                Assert.DoesNotContain(tool.Screen, l => l.Contains("QuestionWindow"));
+                Assert.Contains(tool.Screen, l => l.Contains("text=\"kite.png\""));
+                Assert.Contains(tool.Screen, l => l.Contains("text=\"Plane\""));
+                Assert.Equal(File.ReadAllBytes(kite), File.ReadAllBytes(Path.Combine(tool.Dir, "saved", "ImageReveal", "kite.png")));
+
+                // A double click opens the row in the window; OK changes it.
+                tool.Tap("text=\"owl.png\"", times: 2);
+                tool.Tree();
+                Assert.Contains("text=\"Owl\"", tool.Line("#AnswerA"));
+                Assert.Contains("checked", tool.Line("#AOption"));
+                tool.Send("type AnswerA Eagle");
+                tool.Tap("#OKButton");
+                tool.Tree();
+                Assert.Contains(tool.Screen, l => l.Contains("text=\"Eagle\""));
+
+                // Removing asks first: Cancel keeps the row, OK removes it.
+                tool.Tap("text=\"boat.png\"");
+                tool.Send("answer cancel");
+                tool.Tap("#cmdRemoveRevealImage");
+                tool.Tree();
+                Assert.Contains(tool.Screen, l => l.Contains("text=\"boat.png\""));
+                tool.Send("answer ok");
+                tool.Tap("#cmdRemoveRevealImage");
+                tool.Tree();
+                Assert.DoesNotContain(tool.Screen, l => l.Contains("text=\"boat.png\""));
+
+                tool.Tap("#cmdSaveRevealImage");
+                tool.Tree(1000);
+                string images = tool.Saved("GameImages.xml");
+                Assert.Contains("path=\"owl.png\" Ans1=\"Eagle\"", images);
+                Assert.Contains("path=\"kite.png\" Ans1=\"Kite\" Ans2=\"Plane\" Ans3=\"Bird\" CorrectAnswer=\"2\"", images);
+                Assert.DoesNotContain("boat.png", images);
+            }
+        }
+    }
+}
