@@ -135,5 +135,51 @@ namespace Tests
                 Assert.DoesNotContain("boat.png", images);
             }
         }
+
+        [Fact]
+        public void AddsRenamesActivatesAndRemovesSubjects()
+        {
+            using (var tool = new Tool())
+            {
+                tool.Tree();
+                tool.Tap("text=\"Questions\"");
+                tool.Tree();
+                tool.Tap("#cmdAddSubject");
+                tool.Send("type focused Science");
+                tool.Tap("text=\"Shapes\"");
+                tool.Tree();
+                Assert.Contains("checked", tool.Line("CheckBox", 2));
+                Assert.Contains("text=\"Science\"", tool.Screen[tool.Screen.IndexOf(tool.Line("CheckBox", 2)) + 2]);
+
+                // Another subject's name is refused and the old one comes back.
+                tool.Send("type focused animals");
+                tool.Tap("text=\"Science\"");
+                tool.Tree();
+                Assert.Contains("text=\"Subject already exists.", tool.Line("#MessageText"));
+                tool.Tap("#OKButton");
+                tool.Tree();
+                Assert.DoesNotContain(tool.Screen, l => l.Contains("MessageAlert"));
+                Assert.Contains(tool.Screen, l => l.Contains("text=\"Shapes\""));
+
+                // A third active subject is taken, a fourth refused.
+                tool.Tap("CheckBox", 1);
+                tool.Tap("#cmdAddSubject");
+                tool.Send("type focused History");
+                tool.Tree();
+                Assert.Contains("checked", tool.Line("CheckBox", 1));
+                Assert.DoesNotContain("checked", tool.Line("CheckBox", 3));
+                tool.Tap("CheckBox", 3);
+                tool.Tree();
+                Assert.Contains("text=\"You can only have 3 Active Subjects.\"", tool.Line("#MessageText"));
+                Assert.DoesNotContain("checked", tool.Line("CheckBox", 3));
+                tool.Tap("#OKButton");
+
+                tool.Send("answer ok");
+                tool.Tap("#cmdRemoveSubject");
+                tool.Tree();
+                Assert.DoesNotContain(tool.Screen, l => l.Contains("History"));
+                Assert.Equal(3, tool.Screen.Count(l => l.Contains("CheckBox")));
+            }
+        }
     }
 }

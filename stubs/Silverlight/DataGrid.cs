@@ -1,6 +1,6 @@
 // Plain stand-in for the Silverlight SDK's DataGrid: a header row and a row a item (the item is the
 // row's DataContext), each cell made from its column's template. A press on a cell selects its row
-// (SelectionChanged) and makes its column current (CurrentCellChanged); a press on the current cell,
+// (SelectionChanged) and makes the cell current (CurrentCellChanged); a press on the current cell,
 // or BeginEdit, puts the cell's editing template in its place (BeginningEdit), and leaving the cell
 // puts the display back (CellEditEnded). ItemsSource follows the changes of an observable collection.
 using System;
@@ -128,6 +128,7 @@ namespace System.Windows.Controls
                 ShowSelection();
                 SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(old == null ? new object[0] : new[] { old },
                     SelectedItem == null ? new object[0] : new[] { SelectedItem }) { OriginalSource = this });
+                if (value >= 0 && currentColumn != null) CurrentCellChanged?.Invoke(this, EventArgs.Empty);
             }
         }
 
@@ -208,8 +209,12 @@ namespace System.Windows.Controls
         {
             if (editing != null && (editing.Row != row || editing.Column != column)) CommitEdit();
             bool current = selectedIndex == row && currentColumn == Columns[column];
-            SelectedIndex = row;
-            CurrentColumn = Columns[column];
+            if (selectedIndex != row)
+            {
+                currentColumn = Columns[column];
+                SelectedIndex = row;
+            }
+            else CurrentColumn = Columns[column];
             if (current) BeginEdit();
         }
 
