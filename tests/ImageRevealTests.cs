@@ -181,5 +181,65 @@ namespace Tests
                 Assert.Equal(3, tool.Screen.Count(l => l.Contains("CheckBox")));
             }
         }
+
+        [Fact]
+        public void AddsTextAndPictureQuestionsAndChangesTheAnswerInTheGrid()
+        {
+            using (var tool = new Tool())
+            {
+                string wolf = Path.Combine(tool.Dir, "wolf.png");
+                File.WriteAllBytes(wolf, Png.Bytes(100, 80));
+                tool.Tree();
+                tool.Tap("text=\"Questions\"");
+                tool.Tree();
+                tool.Tap("text=\"Animals\"");
+                tool.Tap("#cmdAddRow");
+                tool.Send("type TextQuestion Which one flies?");
+                tool.Send("type AnswerA Bat");
+                tool.Send("type AnswerB Bee");
+                tool.Send("type AnswerC Bird");
+                tool.Tree();
+                tool.Tap("#COption");
+                tool.Tap("#OKButton");
+
+                tool.Tap("#cmdAddRow");
+                tool.Send("type TextQuestion Which is the wolf?");
+                tool.Tree();
+                tool.Tap("#CheckBox_ImageAnswer1");
+                tool.Tree();
+                tool.Send("pick " + wolf);
+                // The empty picture button has no width (the stand-in draws no chrome): its left edge, at a half pixel, takes the tap.
+                var edge = HostProcess.Bounds(tool.Line("#AnswerImageAButton"));
+                tool.Send(FormattableString.Invariant($"tap {edge.X - 0.5} {edge.Y + edge.H / 2}"));
+                tool.Send("type AnswerB Owl");
+                tool.Send("type AnswerC Cat");
+                tool.Tap("#AOption");
+                tool.Tree();
+                Assert.Contains("image=stream 100x80", tool.Line("#AnswerImageA "));
+                tool.Tap("#OKButton");
+                tool.Tree();
+                Assert.Contains("text=\"Bird\"", tool.Screen[tool.Screen.FindIndex(l => l.Contains("text=\"Which one flies?\"")) + 2]);
+                Assert.Contains("text=\"wolf.png\"", tool.Screen[tool.Screen.FindIndex(l => l.Contains("text=\"Which is the wolf?\"")) + 2]);
+                Assert.True(File.Exists(Path.Combine(tool.Dir, "saved", "ImageReveal", "wolf.png")));
+
+                // The right answer changes in the grid's combo box.
+                tool.Tap("text=\"Dog\"", times: 2);
+                tool.Tree();
+                tool.Tap("ComboBox");
+                tool.Tree();
+                tool.Tap("text=\"Cow\"");
+                tool.Tree();
+                tool.Tap("text=\"Which one flies?\"");
+                tool.Tree();
+                Assert.Contains("text=\"Cow\"", tool.Screen[tool.Screen.FindIndex(l => l.Contains("text=\"Which animal barks?\"")) + 2]);
+
+                tool.Tap("#cmdSave");
+                tool.Tree(1000);
+                string saved = tool.Saved("Subject1.xml");
+                Assert.Contains("Question=\"Which animal barks?\" Ans1=\"Dog\" Ans2=\"Cow\" Ans3=\"Hen\" ImageAns1=\"false\" ImageAns2=\"false\" ImageAns3=\"false\" CorrectAnswer=\"2\"", saved);
+                Assert.Contains("Question=\"Which one flies?\" Ans1=\"Bat\" Ans2=\"Bee\" Ans3=\"Bird\"", saved);
+                Assert.Contains("Question=\"Which is the wolf?\" Ans1=\"wolf.png\" Ans2=\"Owl\" Ans3=\"Cat\" ImageAns1=\"true\" ImageAns2=\"false\"", saved);
+            }
+        }
     }
 }
