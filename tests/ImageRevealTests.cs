@@ -241,5 +241,61 @@ namespace Tests
                 Assert.Contains("Question=\"Which is the wolf?\" Ans1=\"wolf.png\" Ans2=\"Owl\" Ans3=\"Cat\" ImageAns1=\"true\" ImageAns2=\"false\"", saved);
             }
         }
+
+        [Fact]
+        public void PicksAndPlaysTheIntroSoundAndSavesTheConfigurationOneMessageAtATime()
+        {
+            string dir;
+            using (var tool = new Tool())
+            {
+                dir = tool.Dir;
+                string sound = Path.Combine(dir, "fanfare.mp3");
+                File.WriteAllBytes(sound, Files.Wav(1000));
+                tool.Tree();
+                tool.Tap("text=\"Configuration\"");
+                tool.Tree(500);
+                tool.Send("pick " + sound);
+                tool.Tap("#InstSoundChange");
+                tool.Tree(500);
+                Assert.Contains("text=\"fanfare.mp3\"", tool.Line("#SelectedFileName"));
+                Assert.Equal(File.ReadAllBytes(sound), File.ReadAllBytes(Path.Combine(dir, "saved", "ImageReveal", "intro.mp3")));
+                tool.Tap("#InstrSoundButton");
+                tool.Tree(100);
+                Assert.Contains(tool.Screen, l => l.Contains("media=Playing"));
+
+                tool.Send("type InstructionsText Find the picture behind the tiles.");
+                tool.Tap("#cmdSaveConfig");
+                tool.Tree(1000);
+                Assert.Single(tool.Screen, l => l.Contains("MessageAlert"));
+                Assert.Contains("text=\"Warning: There are not enough questions", tool.Line("#MessageText"));
+                tool.Tap("#OKButton");
+                tool.Tree();
+                Assert.Single(tool.Screen, l => l.Contains("MessageAlert"));
+                Assert.Contains("text=\"Content has been successfully saved.\"", tool.Line("#MessageText"));
+                Assert.Contains("<Instructions>Find the picture behind the tiles.</Instructions>", tool.Saved("config.xml"));
+                Assert.Contains("<AnswerOptions>1</AnswerOptions>", tool.Saved("config.xml"));
+                Assert.Contains("SoundFile=\"intro.mp3\"", tool.Saved("config.xml"));
+            }
+            using (var tool = new Tool(dir))
+            {
+                tool.Tree();
+                tool.Tap("text=\"Configuration\"");
+                tool.Tree(500);
+                Assert.Contains("text=\"Find the picture behind the tiles.\"", tool.Line("#InstructionsText"));
+
+                // A subject without a name stops the save.
+                string subjects = tool.Saved("Subjects.xml");
+                tool.Tap("text=\"Questions\"");
+                tool.Tree();
+                tool.Tap("#cmdAddSubject");
+                tool.Tap("#cmdSave");
+                tool.Tree(500);
+                Assert.Contains("text=\"Enter the subject name.\"", tool.Line("#MessageText"));
+                tool.Tap("#OKButton");
+                tool.Tree();
+                Assert.Contains("text=\"One of the subjects contain an empty name. Information was not saved.\"", tool.Line("#MessageText"));
+                Assert.Equal(subjects, tool.Saved("Subjects.xml"));
+            }
+        }
     }
 }

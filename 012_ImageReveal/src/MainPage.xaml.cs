@@ -1202,7 +1202,7 @@ namespace ImageReveal
                 foreach (MediaElement mEle in myLoadedMediaElement)
                 {
                     ContentManager cm = new ContentManager();
-                    SelectedFileName.Text = mEle.Name.ToString();
+                    SelectedFileName.Text = ContentManager.GetFileName(mEle);
 
                     // The chosen audio is stored under the name "intro". The sound list entry
                     // refers to it as intro.mp3.
