@@ -297,5 +297,38 @@ namespace Tests
                 Assert.Equal(subjects, tool.Saved("Subjects.xml"));
             }
         }
+
+        [Fact]
+        public void SavesEachSubjectWithItsOwnQuestionsAfterOneIsRemovedAndAnotherAdded()
+        {
+            string dir;
+            using (var tool = new Tool())
+            {
+                dir = tool.Dir;
+                tool.Tree();
+                tool.Tap("text=\"Questions\"");
+                tool.Tree();
+                tool.Tap("text=\"Animals\"");
+                tool.Send("answer ok");
+                tool.Tap("#cmdRemoveSubject");
+                tool.Tap("#cmdAddSubject");
+                tool.Send("type focused Colours");
+                tool.Tap("#cmdSave");
+                tool.Tree(1000);
+                Assert.Contains("Warning", tool.Line("#MessageText"));
+            }
+            using (var tool = new Tool(dir))
+            {
+                tool.Tree();
+                tool.Tap("text=\"Questions\"");
+                tool.Tree();
+                tool.Tap("text=\"Shapes\"");
+                tool.Tree();
+                Assert.Contains(tool.Screen, l => l.Contains("text=\"How many sides has a triangle?\""));
+                tool.Tap("text=\"Colours\"");
+                tool.Tree();
+                Assert.DoesNotContain(tool.Screen, l => l.Contains("triangle"));
+            }
+        }
     }
 }

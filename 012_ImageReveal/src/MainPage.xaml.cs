@@ -510,7 +510,7 @@ namespace ImageReveal
                 int subjectIndex = 0;
 
                 
-                foreach (var item in question_cache) 
+                foreach (var item in subjectList.ToDictionary(s => s.ID, s => question_cache[s.ID])) 
                 {
                     xmlQuestions = new XDocument();
 
@@ -546,9 +546,8 @@ namespace ImageReveal
                         }
                     }
 
-                    // The file number is this loop's position in the cache enumeration, not the
-                    // dictionary key. SaveSubjects writes subject ids as positions too (i + 1), so
-                    // the names line up only while both sequences follow the same order.
+                    // The file number is this loop's position in subjectList, not the dictionary
+                    // key, as SaveSubjects writes subject ids as positions too (i + 1).
                     subjectIndex++;
                     if (!cm.Save(xmlQuestions, "Subject" + subjectIndex + ".xml"))
                         result = false;
