@@ -17,11 +17,11 @@ namespace System.Windows.Controls
         public string Text { get { return (string)GetValue(TextProperty); } set { SetValue(TextProperty, value ?? ""); } }
         public TextWrapping TextWrapping { get { return (TextWrapping)GetValue(TextWrappingProperty); } set { SetValue(TextWrappingProperty, value); } }
         public bool AcceptsReturn { get; set; }
-        public string SelectedText { get; private set; } = "";
 
         public event TextChangedEventHandler TextChanged;
 
-        public void SelectAll() { SelectedText = Text; }
+        /// <summary>Typing from the host replaces the whole text, so a selection changes nothing here.</summary>
+        public void SelectAll() { }
 
         internal override void OnValueChanged(DependencyProperty dp, object oldValue, object newValue)
         {
