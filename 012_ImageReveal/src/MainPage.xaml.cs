@@ -510,7 +510,7 @@ namespace ImageReveal
                 int subjectIndex = 0;
 
                 
-                foreach (var item in question_cache) 
+                foreach (var item in subjectList.ToDictionary(s => s.ID, s => question_cache[s.ID])) 
                 {
                     xmlQuestions = new XDocument();
 
@@ -546,9 +546,8 @@ namespace ImageReveal
                         }
                     }
 
-                    // The file number is this loop's position in the cache enumeration, not the
-                    // dictionary key. SaveSubjects writes subject ids as positions too (i + 1), so
-                    // the names line up only while both sequences follow the same order.
+                    // The file number is this loop's position in subjectList, not the dictionary
+                    // key, as SaveSubjects writes subject ids as positions too (i + 1).
                     subjectIndex++;
                     if (!cm.Save(xmlQuestions, "Subject" + subjectIndex + ".xml"))
                         result = false;
@@ -595,7 +594,7 @@ namespace ImageReveal
         /// </summary>
         private void displayStatusMessage(string messageText, long displayFor, MessageAlert.messageType messageType)
         {
-            var message = new MessageAlert(messageText, messageType, displayFor);
+            var message = new MessageAlert(messageText, (int)messageType, displayFor);
 
             if (lastMessage == null || lastMessage.IsClosed)
             {
@@ -1202,7 +1201,7 @@ namespace ImageReveal
                 foreach (MediaElement mEle in myLoadedMediaElement)
                 {
                     ContentManager cm = new ContentManager();
-                    SelectedFileName.Text = mEle.Name.ToString();
+                    SelectedFileName.Text = ContentManager.GetFileName(mEle);
 
                     // The chosen audio is stored under the name "intro". The sound list entry
                     // refers to it as intro.mp3.
