@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
-using mivaVel.Animation;
 using mivaVel.Controls;
 using mivaVel.Content;
 using mivaVel.Resources;

@@ -136,6 +136,7 @@ namespace System.Windows.Media.Imaging
         public int[] Pixels { get; private set; }
         public void Render(UIElement element, Transform transform) { }
         public void Invalidate() { }
+        public override string ToString() { return "WriteableBitmap " + PixelWidth + "x" + PixelHeight; }
     }
 }
 

@@ -54,7 +54,10 @@ namespace Silverlight.Hosting
             {
                 case TextBlock t: sb.Append(" text=\"").Append(t.Text.Replace("\n", "\\n")).Append('"'); break;
                 case Image i when i.Source != null: sb.Append(" image=").Append(i.Source); break;
-                case Shape sh when sh.Fill != null: sb.Append(" fill=").Append(sh.Fill); break;
+                case Shape sh:
+                    if (sh.Fill != null) sb.Append(" fill=").Append(sh.Fill);
+                    if (sh.Stroke != null) sb.Append(" stroke=").Append(sh.Stroke);
+                    break;
                 case Panel p when p.Background != null: sb.Append(" background=").Append(p.Background); break;
                 case Border bd when bd.Background != null: sb.Append(" background=").Append(bd.Background); break;
                 case Control c when c.Background != null: sb.Append(" background=").Append(c.Background); break;

@@ -13,11 +13,13 @@ namespace System.Windows.Shapes
         public static readonly DependencyProperty StrokeThicknessProperty = DependencyProperty.Framework("StrokeThickness", typeof(double), typeof(Shape), 1.0, LayoutEffect.Render);
         public static readonly DependencyProperty StrokeDashOffsetProperty = DependencyProperty.Framework("StrokeDashOffset", typeof(double), typeof(Shape), 0.0, LayoutEffect.Render);
         public static readonly DependencyProperty StretchProperty = DependencyProperty.Framework("Stretch", typeof(Stretch), typeof(Shape), Stretch.None);
+        public static readonly DependencyProperty StrokeDashArrayProperty = DependencyProperty.Framework("StrokeDashArray", typeof(DoubleCollection), typeof(Shape), null, LayoutEffect.Render);
 
         public Brush Fill { get { return (Brush)GetValue(FillProperty); } set { SetValue(FillProperty, value); } }
         public Brush Stroke { get { return (Brush)GetValue(StrokeProperty); } set { SetValue(StrokeProperty, value); } }
         public double StrokeThickness { get { return (double)GetValue(StrokeThicknessProperty); } set { SetValue(StrokeThicknessProperty, value); } }
-        public DoubleCollection StrokeDashArray { get; set; }
+        public double StrokeDashOffset { get { return (double)GetValue(StrokeDashOffsetProperty); } set { SetValue(StrokeDashOffsetProperty, value); } }
+        public DoubleCollection StrokeDashArray { get { return (DoubleCollection)GetValue(StrokeDashArrayProperty); } set { SetValue(StrokeDashArrayProperty, value); } }
         public Stretch Stretch { get { return (Stretch)GetValue(StretchProperty); } set { SetValue(StretchProperty, value); } }
 
         /// <summary>A shape takes the room it is given, or none when it has no size of its own.</summary>
