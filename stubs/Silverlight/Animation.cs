@@ -225,7 +225,12 @@ namespace System.Windows.Media.Animation
 
         internal override TimeSpan NaturalDuration
         {
-            get { return TimeSpan.FromMilliseconds(Children.Select(c => c.TotalMs).DefaultIfEmpty(0).Max()); }
+            get
+            {
+                // A child that repeats forever keeps the storyboard running.
+                double ms = Children.Select(c => c.TotalMs).DefaultIfEmpty(0).Max();
+                return double.IsInfinity(ms) ? TimeSpan.MaxValue : TimeSpan.FromMilliseconds(ms);
+            }
         }
 
         public void Begin()
