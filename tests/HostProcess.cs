@@ -11,6 +11,7 @@ namespace Tests
     sealed class HostProcess : IDisposable
     {
         readonly Process process;
+        readonly System.Text.StringBuilder errors = new System.Text.StringBuilder();
 
         static int nextPort = 20000 + Environment.ProcessId % 10000;
 
@@ -25,12 +26,18 @@ namespace Tests
             {
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
+                RedirectStandardError = true,
                 UseShellExecute = false,
             };
             foreach (string a in new[] { Path.Combine(root, "stubs", "Host", "bin", configuration, framework, "Host.dll"), app, "--content", content, "--port", port.ToString() })
                 start.ArgumentList.Add(a);
             process = Process.Start(start);
+            process.ErrorDataReceived += (s, e) => { lock (errors) errors.AppendLine(e.Data); };
+            process.BeginErrorReadLine();
         }
+
+        /// <summary>What the program has written to standard error so far (unhandled errors are reported there).</summary>
+        public string Errors { get { lock (errors) return errors.ToString(); } }
 
         public void Send(string command) { process.StandardInput.WriteLine(command); }
 

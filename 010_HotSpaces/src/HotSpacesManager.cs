@@ -119,6 +119,10 @@ namespace HotSpaces
 
             Children.Clear();
 
+            // With no questions the canvas stays empty.
+            if ( m_CurrentActivity >= m_ActivityModels.Count )
+                return;
+
             RegionControl regionControl;
             foreach ( IRegionModel model in m_ActivityModels[m_CurrentActivity].RegionModels )
             {

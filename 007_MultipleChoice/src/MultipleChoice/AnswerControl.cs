@@ -154,7 +154,6 @@ namespace MultipleChoice {
             // Image_Loaded still fires, giving the drop fallback.
             string imagePath = m_Model.Image == null ? string.Empty : m_Model.Image;
             imageLoader.LoadImage(imagePath);
-            Text_Loaded();
 
             AudioMode = m_Model.AudioMode;
             AudioContent = m_Model.AudioContent;
@@ -232,8 +231,8 @@ namespace MultipleChoice {
             m_TextBlock.VerticalAlignment = System.Windows.VerticalAlignment.Center;
             m_TextBlock.Effect = new DropShadowEffect();
 
-            // At this point Text is still empty, so this measures only the margins and the
-            // font-size switch depends on the margin against WIDTH.
+            // Measured with its text: an answer wider than the control gets the small font.
+            Text_Loaded();
             m_TextBlock.Measure(new Size(double.MaxValue, double.MaxValue));
 
             if(m_TextBlock.DesiredSize.Width > WIDTH)

@@ -91,8 +91,8 @@ namespace HotSpots
             // later.
             RenderTransform = m_TranslateTransform;
 
-            // Draw it below Labels but above Manager
-            Canvas.SetZIndex(this, 32767);
+            // Draw it below Labels (their z starts at 1000) but above Manager
+            Canvas.SetZIndex(this, 999);
         }
     }
 }

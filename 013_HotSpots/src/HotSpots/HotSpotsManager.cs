@@ -129,6 +129,12 @@ namespace HotSpots
             this.m_LabelControls.Clear();
             this.m_AnchorControls.Clear();
 
+            // With no activities the canvas stays empty.
+            if (m_CurrentActivity >= m_ActivityModels.Count)
+            {
+                return;
+            }
+
             foreach (LabelModel labelModel in m_ActivityModels[m_CurrentActivity].LabelModels)
             {
                 LabelControl labelControl = new LabelControl(labelModel);

@@ -132,8 +132,8 @@ namespace HotSpots
             double distNumber = m_Start.Distance(m_End);
             if (distNumber <= 60)
             {
-                double x11 = m_End.X - m_Start.X;
-                double y11 = m_End.Y - m_Start.Y;
+                double x11 = m_Start.X - m_End.X;
+                double y11 = m_Start.Y - m_End.Y;
                 // If start and end coincide the distance is zero, the factor is infinite, and the
                 // new start gets NaN coordinates.
                 double factor = 61 / distNumber;
