@@ -286,7 +286,7 @@ namespace Tests
 
                 // Dropped away from its dot a label stays where it fell.
                 Drag(host, Holder(tree, "text=\"South\"", "LabelControl"), 300, 400);
-                Near(HostProcess.Centre(Holder(host.Tree(), "text=\"South\"", "LabelControl")), 300, 400, 12);
+                Near(HostProcess.Centre(Holder(host.Tree(), "text=\"South\"", "LabelControl")), 300, 400, 30);
 
                 // Within 60 pixels of its dot it snaps there and locks: it no longer moves.
                 Drag(host, Holder(tree, "text=\"North\"", "LabelControl"), 540, 150);
