@@ -23,6 +23,7 @@ using mivaVel.Table;
 using mivaVel.Input;
 using mivaVel;
 using mivaVel.Table.Utilities;
+using ImageLibrary = NarrowItDown.Resources.ImageLibrary;
 namespace NarrowItDown
 {
     public class GameEngine
@@ -994,13 +995,8 @@ namespace NarrowItDown
 
         private void audioContent_Loaded(object sender, ContentEventArgs e)
         {
-            if (!e.Cancelled && e.Error == null)
-            {
-                // On success this replaces the MediaElement made in ConnectAll with the loaded
-                // one, which is not added to mBackgroundCanvas.
-                soundPlayer = e.Content as MediaElement;
-                soundPlayer.SetManualPlayback(true);                
-            }
+            // The loaded sound only warms the cache; soundPlayer, wired in ConnectAll, stays the
+            // player of every later sound.
         }
         private void content_Loaded(object sender, ContentEventArgs e)
         {

@@ -4,7 +4,7 @@ using mivaVel.Content;
 using mivaVel.Controls;
 using mivaVel.Preview;
 using mivaVel.Table;
-using mivaVel.Utilities;
+using mivaVel.Table.Utilities;
 using NarrowItDown.Controls;
 using System.Xml.Serialization;
 using System.IO;

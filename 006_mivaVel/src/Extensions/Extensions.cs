@@ -100,7 +100,7 @@ namespace mivaVel.Extensions
         /// Creates a brush from a bitmap object
         /// </summary>
         /// <param name="bmp">The BMP.</param>
-        public static Brush BrushFromBitmap(Uri uri)
+        public static ImageBrush BrushFromBitmap(this Uri uri)
         {
             // Loading from a URI is asynchronous; the brush shows nothing until the download
             // completes, and a failed load surfaces through ImageFailed rather than an exception
@@ -116,7 +116,7 @@ namespace mivaVel.Extensions
         /// Creates a brush from a bitmap object
         /// </summary>
         /// <param name="bmp">The BMP.</param>
-        public static Brush BrushFromBitmap(ImageSource bmpImage)
+        public static Brush BrushFromBitmap(this ImageSource bmpImage)
         {
             ImageBrush brush = new ImageBrush();
             brush.ImageSource = bmpImage;

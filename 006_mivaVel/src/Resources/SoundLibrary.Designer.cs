@@ -46,5 +46,23 @@ namespace mivaVel.Resources
                 resourceCulture = value;
             }
         }
+        
+        /// <summary>
+        /// Looks up a localized resource of type System.IO.UnmanagedMemoryStream similar to System.IO.MemoryStream.
+        /// </summary>
+        public static global::System.IO.UnmanagedMemoryStream LifeLost {
+            get {
+                return ResourceManager.GetStream("LifeLost", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        /// Looks up a localized resource of type System.IO.UnmanagedMemoryStream similar to System.IO.MemoryStream.
+        /// </summary>
+        public static global::System.IO.UnmanagedMemoryStream LifeWon {
+            get {
+                return ResourceManager.GetStream("LifeWon", resourceCulture);
+            }
+        }
     }
 }

@@ -5,9 +5,7 @@ using System.Windows.Ink;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
-using NarrowItDown.Model;
 using mivaVel.Input;
-using mivaVel.Headers;
 
 namespace NarrowItDown.Controls
 {

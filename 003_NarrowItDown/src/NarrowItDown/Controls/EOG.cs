@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using NarrowItDown.Model;
 using mivaVel.Input;
-using mivaVel.Headers;
 
 namespace NarrowItDown.Controls
 {

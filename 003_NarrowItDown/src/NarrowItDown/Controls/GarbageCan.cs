@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using mivaVel.Extensions;
-using mivaVel.Headers;
 
 namespace NarrowItDown.Controls
 {

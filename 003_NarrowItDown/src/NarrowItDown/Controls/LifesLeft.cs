@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
-using NarrowItDown.Resources.ImageLibrary;
+using static NarrowItDown.Resources.ImageLibrary;
 using System.Windows.Media.Animation;
 using System.Windows.Media;
 using System.Windows;

@@ -7,7 +7,6 @@ using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using System.Windows;
 using mivaVel.Controls;
-using mivaVel.Settings;
 using mivaVel.Table;
 using System.Windows.Media;
 using NarrowItDown.Controls;
