@@ -474,7 +474,7 @@ namespace NarrowItDown
                         TableManager.PlayResourceAudio(soundPlayer, SoundLibrary.LifeWon, ".wav");
                         ChooserPanel.LifeBack();
                     }
-                    else if (ChooserPanel.LifesLeft > 0)
+                    else if (!bEvaluateQuestion && ChooserPanel.LifesLeft > 0)
                     {
                         mLifeLostTimer.Start();
                     }
@@ -509,11 +509,11 @@ namespace NarrowItDown
             double delay = 0;
             foreach (PlayerPanel panel in mPlayerPanels)
             {
-                SpitCardsBack(panel, delay);
+                SpitCardsBack(panel, ref delay);
             }
         }
 
-        private void SpitCardsBack(PlayerPanel panel, double delay)
+        private void SpitCardsBack(PlayerPanel panel, ref double delay)
         {
             CardParking parking = panel.Parking;
 

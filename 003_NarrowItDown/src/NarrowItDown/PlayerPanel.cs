@@ -283,11 +283,11 @@ namespace NarrowItDown
         {
             // With FillBehavior.Stop the animated opacity is dropped when the storyboard ends. The
             // completed handlers therefore write the final opacity, and for fade-out the Collapsed
-            // state, as local values. Both fades use PlayerAreaFadeInTime.
+            // state, as local values.
             m_fadeIn = Extensions.BuildFadeInStoryboard(Params.sParams.PlayerAreaFadeInTime, mPlayerArea, m_fadeIn_Completed);
             m_fadeIn.FillBehavior = FillBehavior.Stop;
 
-            m_fadeOut = Extensions.BuildFadeOutStoryboard(Params.sParams.PlayerAreaFadeInTime, mPlayerArea, m_fadeOut_Completed);
+            m_fadeOut = Extensions.BuildFadeOutStoryboard(Params.sParams.PlayerAreaFadeOutTime, mPlayerArea, m_fadeOut_Completed);
             m_fadeOut.FillBehavior = FillBehavior.Stop;
 
             mSpacerResize = new Storyboard();

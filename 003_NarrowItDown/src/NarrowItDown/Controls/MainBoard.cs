@@ -21,7 +21,7 @@ namespace NarrowItDown.Controls
     {
         #region Constants
         // constants dealing with main board arrangement
-        const double kPhyllotacticAngle = 137.5; // phyllotactic angle = 360/(GR^2), where GR = (1+sqrt(5))/2, the golden ratio...
+        const double kPhyllotacticAngle = 137.5 * Math.PI / 180; // phyllotactic angle = 360/(GR^2) degrees, where GR = (1+sqrt(5))/2, the golden ratio, in radians for Math.Sin/Cos
         const double kTossAreaWidth = 640.0;
         const double kTossAreaHeight = 480.0;
         #endregion Constants
@@ -472,7 +472,7 @@ namespace NarrowItDown.Controls
                 DoubleAnimation opacityAnimation = new DoubleAnimation();
                 opacityAnimation.From = 0;
                 opacityAnimation.To = 1;
-                opacityAnimation.Duration = TimeSpan.FromSeconds(Params.sParams.RevealSecretCardScale);
+                opacityAnimation.Duration = TimeSpan.FromSeconds(Params.sParams.RevealSecretCardScaleTime);
                 Storyboard.SetTarget(opacityAnimation, m_reward);
                 Storyboard.SetTargetProperty(opacityAnimation, new PropertyPath(UIElement.OpacityProperty));
                 storyboard.Children.Add(opacityAnimation);
