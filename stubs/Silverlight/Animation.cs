@@ -218,6 +218,7 @@ namespace System.Windows.Media.Animation
         }
 
         List<Track> tracks;
+        static readonly List<Storyboard> Running = new List<Storyboard>();
         double elapsed;
         long lastFrame;
         bool paused;
@@ -238,12 +239,16 @@ namespace System.Windows.Media.Animation
                 var (obj, dp) = c.TargetProperty.Resolve(c.Target);
                 tracks.Add(new Track { Animation = c, Object = obj, Property = dp, BaseValue = obj.GetValue(dp) });
             }
+            // The newest storyboard takes over a property from the ones still running (snapshot and replace).
+            foreach (var other in Running.Where(o => o != this))
+                other.tracks.RemoveAll(o => tracks.Any(t => t.Object == o.Object && t.Property == o.Property));
             elapsed = -(BeginTime ?? TimeSpan.Zero).TotalMilliseconds;
             paused = false;
             lastFrame = Dispatcher.Main.Now;
             if (!running)
             {
                 running = true;
+                Running.Add(this);
                 Dispatcher.Main.Frame += OnFrame;
                 Dispatcher.Main.StartFrames();
             }
@@ -282,6 +287,7 @@ namespace System.Windows.Media.Animation
         {
             if (!running) return;
             running = false;
+            Running.Remove(this);
             Dispatcher.Main.Frame -= OnFrame;
         }
 

@@ -509,11 +509,11 @@ namespace NarrowItDown
             double delay = 0;
             foreach (PlayerPanel panel in mPlayerPanels)
             {
-                SpitCardsBack(panel, ref delay);
+                SpitCardsBack(panel, delay);
             }
         }
 
-        private void SpitCardsBack(PlayerPanel panel, ref double delay)
+        private void SpitCardsBack(PlayerPanel panel, double delay)
         {
             CardParking parking = panel.Parking;
 
