@@ -17,6 +17,7 @@ namespace System.Windows.Controls
         public string Text { get { return (string)GetValue(TextProperty); } set { SetValue(TextProperty, value ?? ""); } }
         public TextWrapping TextWrapping { get { return (TextWrapping)GetValue(TextWrappingProperty); } set { SetValue(TextWrappingProperty, value); } }
         public bool AcceptsReturn { get; set; }
+        public TextAlignment TextAlignment { get; set; }
 
         public event TextChangedEventHandler TextChanged;
 
