@@ -73,10 +73,12 @@ namespace Tests
                 // Drag the silent item to the side away from the other one: it follows the finger and
                 // comes to rest there.
                 var a = HostProcess.Bounds(tree[tree.FindIndex(l => l.Contains("image=stream 200x150")) - 1]);
-                var b = HostProcess.Bounds(tree[tree.FindIndex(l => l.Contains("image=stream 150x200")) - 1]);
+                string bLine = tree[tree.FindIndex(l => l.Contains("image=stream 150x200")) - 1];
+                var b = HostProcess.Bounds(bLine);
+                var others = tree.Where(l => l.Contains("DraggableImage") && l != bLine).Select(HostProcess.Bounds).ToList();
                 var from = (from i in new[] { 5, 3, 7 } from j in new[] { 5, 3, 7 }
                             let x = b.X + b.W * i / 10 let y = b.Y + b.H * j / 10
-                            orderby x < a.X || x > a.X + a.W || y < a.Y || y > a.Y + a.H descending
+                            orderby others.Count(o => x >= o.X && x <= o.X + o.W && y >= o.Y && y <= o.Y + o.H)
                             select (X: x, Y: y)).First();
                 int toX = a.X + a.W / 2 < 512 ? 850 : 170;
                 host.Send($"drag {from.X} {from.Y} {toX} 400");
