@@ -142,7 +142,11 @@ namespace Tests
             using (var host = new HostProcess("NarrowItDownPreview", Content(config: Config.Replace("version=\"2.5\"", "version=\"2.4\""))))
             {
                 host.Send("wait 1500");
-                Assert.DoesNotContain(host.Tree(), l => l.Contains("RoundImageButton ("));
+                host.Tree();
+                host.Send("wait 1000");
+                var tree = host.Tree();
+                Assert.DoesNotContain(tree, l => l.Contains("RoundImageButton ("));
+                Assert.All(Panels(tree), p => Assert.Contains("collapsed", p[4]));
             }
         }
 
@@ -215,11 +219,20 @@ namespace Tests
                 var (chooser, asker) = Choose(host);
                 int guesser = 3 - chooser - asker;
                 Discard(host, asker, "Pear");
+                Discard(host, asker, "Plum");
                 var tree = host.Tree();
                 Assert.False(HasCard(tree, "Pear"));
                 Assert.Contains(Panels(tree)[guesser], l => l.Contains("question_mark"));
                 Tap(host, Panels(tree)[guesser].First(l => l.Contains("IndexedImage")));
                 Assert.Contains(Panels(host.Tree())[guesser], l => l.Contains("check_mark"));
+
+                // The asker's own discard dragged off the parking is carried back onto the board.
+                var own = Inside(Panels(tree)[asker].Last(l => l.Contains("IndexedImage")));
+                host.Send($"drag {own.X} {own.Y} 512 384");
+                host.Send("wait 2000");
+                tree = host.Tree();
+                Assert.Equal(3, tree.Count(l => l.Contains("ImageCard")));
+                Assert.Single(Panels(tree)[asker], l => l.Contains("IndexedImage"));
 
                 // One discard of four is a bad question: swept, and the chooser loses a star.
                 CloseRound(host, chooser);

@@ -1002,8 +1002,11 @@ namespace NarrowItDown
         {
             // copy events parameters for the parent, in case we do not get here...
             if (e.Cancelled || e.Error != null)
-            {
                 LoadError(new ContentEventArgs(e.Error));
+            // A config that fails to load or to check out (LoadContent raises its own error) leaves
+            // the panels faded and no menu.
+            if (e.Cancelled || e.Error != null || !LoadContent(e.Content as XDocument, true))
+            {
                 foreach (PlayerPanel panel in mPlayerPanels)
                 {
                     panel.Hide();
@@ -1011,10 +1014,7 @@ namespace NarrowItDown
                 return;
             }
 
-            XDocument doc = e.Content as XDocument;
-
-            // load up the activities, and show the Chooser for the first one
-            LoadContent(doc, true);
+            // the activities are loaded: show the Chooser for the first one
             SelectActivity();
         }
 
