@@ -175,9 +175,10 @@ namespace Tests
                 Assert.InRange(chooser, 0, 2);
                 Assert.Equal(2, panels.Count(p => Shown(Line(p, "Turn-Around"))));
                 Assert.False(Shown(Line(panels[chooser], "Turn-Around")));
-                Assert.Contains(tree, l => l.Contains("MediaElement") && l.Contains("media=Playing"));
+                Assert.Contains(Until(host, t => t.Any(l => l.Contains("MediaElement") && l.Contains("media=Playing"))), l => l.Contains("media=Playing"));
                 // The cards are tossed on a spiral around the centre: some land right of it, some left.
-                var x = tree.Where(l => l.Contains("ImageCard")).Select(l => HostProcess.Centre(l).X).ToList();
+                host.Send("wait 1500");
+                var x = host.Tree().Where(l => l.Contains("ImageCard")).Select(l => HostProcess.Centre(l).X).ToList();
                 Assert.Equal(4, x.Count);
                 Assert.Contains(x, v => v > 560);
                 Assert.Contains(x, v => v < 460);
