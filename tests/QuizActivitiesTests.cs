@@ -28,7 +28,7 @@ namespace Tests
             for (int waited = 0; ; waited += 100)
             {
                 var tree = host.Tree();
-                if (seen(tree) || waited >= 8000) { if (waited >= 8000) System.IO.File.AppendAllText("/tmp/i7/timeouts.txt", Environment.StackTrace + "\n"); return tree; }
+                if (seen(tree) || waited >= 8000) return tree;
                 host.Send("wait 100");
             }
         }
