@@ -231,7 +231,7 @@ namespace System.Windows.Controls
             cell.Content = editor;
             BindingOperations.Refresh(cell);
             editing = cell;
-            var control = Descendants(editor).OfType<Control>().FirstOrDefault();
+            var control = editor.Descendants().OfType<Control>().FirstOrDefault();
             if (control != null) FocusTracker.Move(control);
             return true;
         }
@@ -247,13 +247,6 @@ namespace System.Windows.Controls
             BindingOperations.Refresh(cell);
             CellEditEnded?.Invoke(this, new DataGridCellEditEndedEventArgs(Columns[cell.Column], rows[cell.Row], DataGridEditAction.Commit));
             return true;
-        }
-
-        static IEnumerable<UIElement> Descendants(UIElement e)
-        {
-            yield return e;
-            foreach (var c in e.VisualChildren)
-                foreach (var d in Descendants(c)) yield return d;
         }
     }
 }

@@ -86,10 +86,11 @@ namespace System.Windows
         /// <summary>The property of this name that the type or one of its bases owns (the XAML reader's lookup).</summary>
         internal static DependencyProperty Find(Type ownerType, string name)
         {
-            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(ownerType.TypeHandle);
-            lock (registry)
+            for (Type t = ownerType; t != null; t = t.BaseType)
             {
-                for (Type t = ownerType; t != null; t = t.BaseType)
+                // A base type's properties are registered by its own static constructor.
+                System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+                lock (registry)
                 {
                     if (registry.TryGetValue((t, name), out var p)) return p;
                 }

@@ -43,19 +43,11 @@ namespace System.Windows.Controls
         public static bool Type(string name, string text)
         {
             TextBox box = name == "focused" ? FocusTracker.Focused as TextBox
-                : Find(Application.Current?.RootVisual).LastOrDefault(b => b.Name == name);
+                : Application.Current?.RootVisual?.Descendants(true).OfType<TextBox>().LastOrDefault(b => b.Name == name);
             if (box == null) return false;
             FocusTracker.Move(box);
             box.Text = text;
             return true;
-        }
-
-        static System.Collections.Generic.IEnumerable<TextBox> Find(UIElement e)
-        {
-            if (e == null || e.Visibility != Visibility.Visible) yield break;
-            if (e is TextBox t) yield return t;
-            foreach (var c in e.VisualChildren)
-                foreach (var f in Find(c)) yield return f;
         }
     }
 }

@@ -67,6 +67,15 @@ namespace System.Windows
 
         internal virtual IEnumerable<UIElement> VisualChildren { get { yield break; } }
 
+        /// <summary>This element and all below it, depth first; with shownOnly, no collapsed subtree.</summary>
+        internal IEnumerable<UIElement> Descendants(bool shownOnly = false)
+        {
+            if (shownOnly && Visibility != Visibility.Visible) yield break;
+            yield return this;
+            foreach (var c in VisualChildren)
+                foreach (var d in c.Descendants(shownOnly)) yield return d;
+        }
+
         internal void AttachChild(UIElement child)
         {
             if (child == null) return;

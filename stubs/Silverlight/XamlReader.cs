@@ -199,9 +199,7 @@ namespace System.Windows.Markup
                 if (p.PropertyType == typeof(Data.Binding)) p.SetValue(o, binding);
                 else
                 {
-                    DependencyProperty dp = null;
-                    for (Type b = t; dp == null && b != null; b = b.BaseType) dp = DependencyProperty.Find(b, name);
-                    Data.BindingOperations.Set((FrameworkElement)o, dp, binding);
+                    Data.BindingOperations.Set((FrameworkElement)o, DependencyProperty.Find(t, name), binding);
                 }
                 return;
             }
