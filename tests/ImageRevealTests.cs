@@ -137,6 +137,19 @@ namespace Tests
         }
 
         [Fact]
+        public void SavingFromTheHiddenImagesTabKeepsTheConfiguration()
+        {
+            using (var tool = new Tool())
+            {
+                string config = tool.Saved("config.xml");
+                tool.Tree();
+                tool.Tap("#cmdSaveRevealImage");
+                tool.Tree(1000);
+                Assert.Equal(config.TrimEnd(), tool.Saved("config.xml"));
+            }
+        }
+
+        [Fact]
         public void AddsRenamesActivatesAndRemovesSubjects()
         {
             using (var tool = new Tool())
