@@ -107,7 +107,7 @@ namespace Tests
         }
 
         [Fact]
-        public void AQuestionShownAgainWithinTheHoldStartsOver()
+        public void AQuestionLeftOrShownAgainWithinTheHoldDoesNotComplete()
         {
             using (var host = new HostProcess("AdditionPlus", Content()))
             {
@@ -120,6 +120,15 @@ namespace Tests
                 var tree = host.Tree();
                 Assert.Equal(2, Table.Count(tree, "text=\"Make 35 cents.\""));
                 Assert.Equal(3, Table.Count(tree, "text=\"$0.00\""));
+                Assert.DoesNotContain(tree, l => l.Contains(Table.Compliment));
+
+                // A question left within the hold no longer completes over the next one.
+                Table.Drag(strip[0], 450, 400, host);
+                Table.Drag(strip[1], 560, 400, host);
+                host.Send($"tap {next.X} {next.Y}");
+                host.Send("wait 2500");
+                tree = host.Tree();
+                Assert.Equal(2, Table.Count(tree, "text=\"Make 70 cents.\""));
                 Assert.DoesNotContain(tree, l => l.Contains(Table.Compliment));
             }
         }

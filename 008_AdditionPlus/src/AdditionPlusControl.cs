@@ -290,6 +290,9 @@ namespace AdditionPlus
         /// </summary>
         private void LoadPreviousQuestion()
         {
+            // The question being left stops its hold and drops its subscribers, so it can no longer complete.
+            if (m_question != null)
+                m_question.Reset();
             m_question = m_activity.PreviousQuestion();
             this.QuestionChanged();
         }
@@ -301,6 +304,9 @@ namespace AdditionPlus
         /// </summary>
         private void LoadNextQuestion()
         {
+            // The question being left stops its hold and drops its subscribers, so it can no longer complete.
+            if (m_question != null)
+                m_question.Reset();
             m_question = m_activity.NextQuestion();
             this.QuestionChanged();
         }
