@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -15,6 +16,17 @@ namespace Tests
             "<Activity ActivityName=\"Two\" ActivityImage=\"fruit.png\" Tries=\"3\"><Cards><Card><Label>One</Label></Card><Card><Label>Two</Label></Card></Cards></Activity>" +
             "</Activities></TableApplication>";
 
+        /// <summary>The shipped localized strings (the end messages).</summary>
+        static string Strings
+        {
+            get
+            {
+                string root = AppContext.BaseDirectory;
+                while (!File.Exists(Path.Combine(root, "Table.slnx"))) root = Path.GetDirectoryName(root);
+                return Path.Combine(root, "content", "Plugins", "NarrowItDown", "en", "application.strings");
+            }
+        }
+
         /// <summary>A content folder: default.xml (none when null) and config.xml, pictures, long instruction sounds.</summary>
         static string Content(string defaultXml = "<Params />", string config = Config)
         {
@@ -23,6 +35,7 @@ namespace Tests
                 ("saved/NarrowItDown/fruit.png", Png.Bytes(200, 200)), ("saved/NarrowItDown/apple.png", Png.Bytes(200, 200)),
                 ("saved/NarrowItDown/pear.png", Png.Bytes(200, 200)), ("saved/NarrowItDown/plum.png", Png.Bytes(200, 200)),
                 ("Plugins/NarrowItDown/en/ChooseACard.wav", Files.Wav(2000)), ("Plugins/NarrowItDown/en/AskAQuestion.wav", Files.Wav(4000)),
+                ("Plugins/NarrowItDown/en/application.strings", File.ReadAllBytes(Strings)),
             };
             if (defaultXml != null) files.Add(("saved/NarrowItDown/default.xml", Files.Text(defaultXml)));
             if (config != null) files.Add(("saved/NarrowItDown/config.xml", Files.Text(config)));
@@ -188,12 +201,16 @@ namespace Tests
         [Fact]
         public void TheChosenCardBecomesTheSecretThatASlideAcrossTheWellReveals()
         {
-            using (var host = new HostProcess("NarrowItDownPreview", Content()))
+            using (var host = new HostProcess("NarrowItDownPreview", Content(config: Config.Replace("<Card><Label>Grape", "<Card><Label>Lemon</Label></Card><Card><Label>Grape"))))
             {
                 var (chooser, asker) = Choose(host);
                 var tree = host.Tree();
                 var panels = Panels(tree);
                 Assert.Contains(panels[chooser], l => l.Contains("SecretCard"));
+                // The five cards that land from the reshuffle are not dropped: all are on the board, every strip is empty.
+                host.Send("wait 2500");
+                Assert.Equal(5, host.Tree().Count(l => l.Contains("ImageCard")));
+                Assert.DoesNotContain(host.Tree(), l => l.Contains("IndexedImage") && Shown(l));
                 Assert.True(Shown(Line(panels[asker], "GarbageCan")));
                 Assert.Contains(tree, l => l.Contains("MediaElement") && l.Contains("media=Playing"));
 
@@ -283,6 +300,7 @@ namespace Tests
                 foreach (string card in new[] { "Pear", "Plum", "Grape" }) Discard(host, asker, card);
                 CloseRound(host, chooser);
                 var tree = host.Tree();
+                Assert.Contains(tree, l => l.Contains("text=\"Excellent questions!\""));
                 var eog = HostProcess.Centre(Line(tree, "EOG"));
                 Assert.InRange(eog.X, 509, 515);
                 Assert.InRange(eog.Y, 381, 387);
@@ -310,6 +328,7 @@ namespace Tests
                 CloseRound(host, chooser);
                 var tree = host.Tree();
                 Assert.Contains(tree, l => l.Contains("EOG"));
+                Assert.Contains(tree, l => l.Contains("text=\"Secret card! Play again.\""));
                 Assert.DoesNotContain(tree, l => l.Contains("StarsReward"));
 
                 Tap(host, Line(tree, "toolbar_right_arrow"));

@@ -13,7 +13,8 @@ namespace NarrowItDown.Controls
 {
     /// <summary>
     /// Draggable card showing a picture, a label or both, with a stack of shadow rectangles behind
-    /// a white face; it glows as a drop target and raises OnDropped once it comes to rest.
+    /// a white face; it glows as a drop target and raises OnDropped once a finger has let it go
+    /// and it comes to rest.
     /// </summary>
     public class ImageCard : mivaVel.Controls.DraggableBorder
     {
@@ -29,6 +30,8 @@ namespace NarrowItDown.Controls
         private ImageSource m_Bmp;
         private string m_LabelText;
         private Rectangle[] m_shadow;
+        // Set when a finger lets the card go; a card coming to rest from a toss is no drop.
+        private bool m_bLetGo;
 
         public int ID { get { return mID; } }
 
@@ -292,6 +295,7 @@ namespace NarrowItDown.Controls
 
         void ImageCard_TouchUp(object sender, TouchContactEventArgs e)
         {
+            m_bLetGo = true;
             if (IsShadowExpandOnTouchEnabled)
             {
                 for (int i = 0; i < Params.sParams.ImageCardShadowGradient; i++)
@@ -329,8 +333,10 @@ namespace NarrowItDown.Controls
         public event CardDropped OnDropped;
         void ImageCard_RestPositionReached(object sender, EventArgs e)
         {
+            bool bLetGo = m_bLetGo;
+            m_bLetGo = false;
             // A card already removed from the tree raises no drop.
-            if (OnDropped != null && this.Parent != null)
+            if (bLetGo && OnDropped != null && this.Parent != null)
             {
                 OnDropped(this, Center);
             }
