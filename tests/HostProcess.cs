@@ -15,13 +15,16 @@ namespace Tests
 
         static int nextPort = 20000 + Environment.ProcessId % 10000;
 
+        /// <summary>The project's root, the folder of Table.slnx above the tests' output.</summary>
+        public static readonly string Root = FindRoot(AppContext.BaseDirectory);
+
+        static string FindRoot(string dir) { return File.Exists(Path.Combine(dir, "Table.slnx")) ? dir : FindRoot(Path.GetDirectoryName(dir)); }
+
         public HostProcess(string app, string content, int port = 0)
         {
             if (port == 0) port = nextPort++;
             string bin = AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
             string framework = Path.GetFileName(bin), configuration = Path.GetFileName(Path.GetDirectoryName(bin));
-            string root = bin;
-            while (!File.Exists(Path.Combine(root, "Table.slnx"))) root = Path.GetDirectoryName(root);
             var start = new ProcessStartInfo("dotnet")
             {
                 RedirectStandardInput = true,
@@ -29,7 +32,7 @@ namespace Tests
                 RedirectStandardError = true,
                 UseShellExecute = false,
             };
-            foreach (string a in new[] { Path.Combine(root, "stubs", "Host", "bin", configuration, framework, "Host.dll"), app, "--content", content, "--port", port.ToString() })
+            foreach (string a in new[] { Path.Combine(Root, "stubs", "Host", "bin", configuration, framework, "Host.dll"), app, "--content", content, "--port", port.ToString() })
                 start.ArgumentList.Add(a);
             process = Process.Start(start);
             process.ErrorDataReceived += (s, e) => { lock (errors) errors.AppendLine(e.Data); };

@@ -19,9 +19,7 @@ namespace Tests
             {
                 if (dir == null)
                 {
-                    string root = AppContext.BaseDirectory;
-                    while (!File.Exists(Path.Combine(root, "Table.slnx"))) root = Path.GetDirectoryName(root);
-                    string from = Path.Combine(root, "content", "saved", "ImageReveal");
+                    string from = Path.Combine(HostProcess.Root, "content", "saved", "ImageReveal");
                     dir = Files.Folder(Directory.GetFiles(from).Select(f => ("saved/ImageReveal/" + Path.GetFileName(f), File.ReadAllBytes(f))).ToArray());
                 }
                 Dir = dir;

@@ -17,15 +17,7 @@ namespace Tests
             "</Activities></TableApplication>";
 
         /// <summary>The shipped localized strings (the end messages).</summary>
-        static string Strings
-        {
-            get
-            {
-                string root = AppContext.BaseDirectory;
-                while (!File.Exists(Path.Combine(root, "Table.slnx"))) root = Path.GetDirectoryName(root);
-                return Path.Combine(root, "content", "Plugins", "NarrowItDown", "en", "application.strings");
-            }
-        }
+        static readonly string Strings = Path.Combine(HostProcess.Root, "content", "Plugins", "NarrowItDown", "en", "application.strings");
 
         /// <summary>A content folder: default.xml (none when null) and config.xml, pictures, long instruction sounds.</summary>
         static string Content(string defaultXml = "<Params />", string config = Config)
@@ -48,6 +40,17 @@ namespace Tests
             var starts = Enumerable.Range(0, tree.Count).Where(i => tree[i].StartsWith(new string(' ', 18) + "StackPanel")).ToList();
             int end = tree.FindIndex(starts.Last(), l => l.StartsWith(new string(' ', 16) + "Canvas"));
             return starts.Select((s, k) => tree.GetRange(s, (k + 1 < starts.Count ? starts[k + 1] : end) - s)).ToList();
+        }
+
+        /// <summary>Asserts that, the given time after the first screen, no menu shows and every panel has faded out.</summary>
+        static void FadedWithNoMenu(HostProcess host, int ms)
+        {
+            host.Send("wait 1500");
+            host.Tree();
+            host.Send("wait " + ms);
+            var tree = host.Tree();
+            Assert.DoesNotContain(tree, l => l.Contains("RoundImageButton ("));
+            Assert.All(Panels(tree), p => Assert.Contains("collapsed", p[4]));
         }
 
         static string Line(List<string> lines, string key) { return lines.First(l => l.Contains(key)); }
@@ -154,12 +157,7 @@ namespace Tests
             }
             using (var host = new HostProcess("NarrowItDownPreview", Content(config: Config.Replace("version=\"2.5\"", "version=\"2.4\""))))
             {
-                host.Send("wait 1500");
-                host.Tree();
-                host.Send("wait 1000");
-                var tree = host.Tree();
-                Assert.DoesNotContain(tree, l => l.Contains("RoundImageButton ("));
-                Assert.All(Panels(tree), p => Assert.Contains("collapsed", p[4]));
+                FadedWithNoMenu(host, 1000);
             }
         }
 
@@ -168,12 +166,7 @@ namespace Tests
         {
             using (var host = new HostProcess("NarrowItDownPreview", Content("<Params><PlayerAreaFadeInTime>20</PlayerAreaFadeInTime></Params>", null)))
             {
-                host.Send("wait 1500");
-                host.Tree();
-                host.Send("wait 3500");
-                var tree = host.Tree();
-                Assert.DoesNotContain(tree, l => l.Contains("RoundImageButton ("));
-                Assert.All(Panels(tree), p => Assert.Contains("collapsed", p[4]));
+                FadedWithNoMenu(host, 3500);
             }
         }
 

@@ -9,9 +9,7 @@ namespace Tests
     /// <summary>The TableControls example started from the Host on its own content, as its README shows.</summary>
     public class TableControlsTests
     {
-        static readonly string Content = Path.Combine(Root(AppContext.BaseDirectory), "content");
-
-        static string Root(string dir) { return File.Exists(Path.Combine(dir, "Table.slnx")) ? dir : Root(Path.GetDirectoryName(dir)); }
+        static readonly string Content = Path.Combine(HostProcess.Root, "content");
 
         /// <summary>The example, once its instruction has faded and no longer takes the touches.</summary>
         static HostProcess Start()
