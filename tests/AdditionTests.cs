@@ -227,9 +227,14 @@ namespace Tests
                 for (int s = 1; s <= 20; s++) Fingers("move", 330 - 15 * s, 0);
                 var small = Item();
                 Assert.InRange(small.W, start.W / 2 - 3, start.W / 2 + 3);
-                for (int s = 1; s <= 18; s++) Fingers("move", 30, Math.PI / 2 * s / 18);
+                for (int s = 1; s <= 9; s++) Fingers("move", 30, Math.PI / 2 * s / 18);
+                var eighth = Item();
+                for (int s = 10; s <= 18; s++) Fingers("move", 30, Math.PI / 2 * s / 18);
                 var turned = Item();
-                Assert.True(turned.H > turned.W, $"{turned} after a quarter turn of {small}");
+                // Whatever the start tilt, a quarter turn swaps the bounds' width and height; where they are
+                // nearly square (a tilt near 45 degrees), an eighth turn leaves them clearly not square.
+                Assert.True(Math.Abs(turned.W - small.H) <= 5 && Math.Abs(turned.H - small.W) <= 5, $"{turned} after a quarter turn of {small}");
+                Assert.True(Math.Abs(small.W - small.H) > 10 || Math.Abs(eighth.W - eighth.H) > 10, $"{eighth} after an eighth turn of {small}");
                 Fingers("up", 30, Math.PI / 2);
             }
         }
