@@ -129,7 +129,14 @@ namespace Tests
             foreach (int i in others)
                 foreach (string l in Panels(tree)[i].Where(l => l.Contains("IndexedImage") && Shown(l))) Tap(host, l);
             tree = host.Tree();
-            foreach (int i in others) Tap(host, Line(Panels(tree)[i], "GarbageCan"));
+            foreach (int i in others)
+            {
+                // Tapped 40 px off its centre, away from the board, where the shadow of a card turned towards it never reaches.
+                var (x, y) = HostProcess.Centre(Line(Panels(tree)[i], "GarbageCan"));
+                double d = Math.Sqrt((x - 512) * (x - 512) + (y - 384) * (y - 384)) / 40;
+                host.Send($"tap {x + (x - 512) / d:0} {y + (y - 384) / d:0}");
+                host.Send("wait 200");
+            }
             host.Send("wait 2000");
         }
 
