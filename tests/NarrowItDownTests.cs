@@ -209,8 +209,9 @@ namespace Tests
                 Assert.Contains(panels[chooser], l => l.Contains("SecretCard"));
                 // The five cards that land from the reshuffle are not dropped: all are on the board, every strip is empty.
                 host.Send("wait 2500");
-                Assert.Equal(5, host.Tree().Count(l => l.Contains("ImageCard")));
-                Assert.DoesNotContain(host.Tree(), l => l.Contains("IndexedImage") && Shown(l));
+                var landed = host.Tree();
+                Assert.Equal(5, landed.Count(l => l.Contains("ImageCard")));
+                Assert.DoesNotContain(landed, l => l.Contains("IndexedImage") && Shown(l));
                 Assert.True(Shown(Line(panels[asker], "GarbageCan")));
                 Assert.Contains(tree, l => l.Contains("MediaElement") && l.Contains("media=Playing"));
 
