@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Linq;
 using mivaVel.Overlay;
 
@@ -174,16 +175,16 @@ namespace Media
 
             if (maxScale != null)
             {
-                // double.Parse uses the current culture, so a value like "1.5" may fail or misread
-                // under a culture that uses a comma decimal separator. Bad text throws.
-                m_MaxScale = double.Parse(maxScale.Value);
+                // Parsed with the invariant culture, so the decimal separator is always a dot.
+                // Bad text throws.
+                m_MaxScale = double.Parse(maxScale.Value, CultureInfo.InvariantCulture);
             }
 
             XElement minScale = tableApplication.Element(MIN_SCALE);
 
             if (minScale != null)
             {
-                m_MinScale = double.Parse(minScale.Value);
+                m_MinScale = double.Parse(minScale.Value, CultureInfo.InvariantCulture);
             }
 
             XElement presentation = tableApplication.Element(PRESENTATION);
