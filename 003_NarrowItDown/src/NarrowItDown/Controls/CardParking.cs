@@ -555,7 +555,7 @@ namespace NarrowItDown.Controls
 
                     if (item.Contains(pt))
                         return item;
-                    else
+                    else if (item.Index < mMarks.Length)
                     {
                         // A touch on the card's mark also counts as hitting the card. The mark is
                         // found by the card's ID.
@@ -595,7 +595,7 @@ namespace NarrowItDown.Controls
 
         private void UpdateMark(IndexedImage item)
         {
-            if (!Params.sParams.UseEffectForConfirm)
+            if (!Params.sParams.UseEffectForConfirm && item.Index < mMarks.Length)
             {
                 Image image = mMarks[item.Index];
                 if (item.IsConfirmed)
