@@ -254,6 +254,10 @@ namespace mivaVel.Denominations.Controls
                     bitmap.SetSource(CoinLibrary.Russia10_Coin);
                     coinDiameter = Russia10Diameter;
                     break;
+                case 50:
+                    bitmap.SetSource(CoinLibrary.Russia50_Coin);
+                    coinDiameter = Russia50Diameter;
+                    break;
                 case 100:
                     bitmap.SetSource(CoinLibrary.Russia100_Coin);
                     coinDiameter = Russia100Diameter;

@@ -443,6 +443,16 @@ namespace mivaVel.Denominations.Resources {
         /// <summary>
         ///   Looks up a localized resource of type System.Byte[].
         /// </summary>
+        public static byte[] Russia50_Coin {
+            get {
+                object obj = ResourceManager.GetObject("Russia50_Coin", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Byte[].
+        /// </summary>
         public static byte[] Russia100_Coin {
             get {
                 object obj = ResourceManager.GetObject("Russia100_Coin", resourceCulture);
