@@ -73,12 +73,14 @@ namespace mivaVel.Behaviors
             else if (1 == m_capturedTouchContacts.Count && e.TouchContact == m_touchContact)
             {
                 UIElement parent = m_element.Parent as UIElement;
-                // When the parent has changed, this move is skipped and only the new parent is
-                // remembered, because positions in the old and new parent coordinates cannot be
-                // subtracted.
+                // When the parent has changed, this move is skipped, the new parent is remembered
+                // and the baseline is cleared, because positions in the old and new parent
+                // coordinates cannot be subtracted.
                 if (m_previousParent != null && parent != m_previousParent)
                 {
                     m_previousParent = parent;
+                    m_dPreviousPositionX = null;
+                    m_dPreviousPositionY = null;
                     parent = null;
                 }
                 if (parent != null)
@@ -99,6 +101,7 @@ namespace mivaVel.Behaviors
 
                     m_dPreviousPositionX = position.X;
                     m_dPreviousPositionY = position.Y;
+                    m_previousParent = parent;
                 }
             }
         }
