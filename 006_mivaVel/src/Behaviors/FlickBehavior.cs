@@ -321,11 +321,11 @@ namespace mivaVel.Behaviors
                 }
             }
 
-            // Rotation only; a negative angle never passes the MinFlickAngle test, so only
-            // positive rotation flicks animate.
+            // Rotation only; the MinFlickAngle test uses the size of the angle, so rotation
+            // flicks in either direction animate.
             if (m_dFlickAngle != null && m_dFlickVectorX == null && m_dFlickVectorY == null)
             {
-                if (m_bIsRotateEnabled && m_dFlickAngle >= MinFlickAngle && m_dFlickAngle != null)
+                if (m_bIsRotateEnabled && m_dFlickAngle != null && Math.Abs((double)m_dFlickAngle) >= MinFlickAngle)
                 {
                     double dAngle = AssociatedObject.RotateTransform.Angle + ((double)m_dFlickAngle * RotateSpeed);
                     AssociatedObject.AnimateRotate(dAngle, AccelerationRatio, DecelerationRatio,
@@ -348,7 +348,7 @@ namespace mivaVel.Behaviors
             {
                 // Both have changed; the rotation check decides which path is taken, and
                 // translation is then added when the step is long enough.
-                if (m_bIsRotateEnabled && m_dFlickAngle >= MinFlickAngle && m_dFlickAngle != null)
+                if (m_bIsRotateEnabled && m_dFlickAngle != null && Math.Abs((double)m_dFlickAngle) >= MinFlickAngle)
                 {
                     double distance = Math.Sqrt((double)m_dFlickVectorX * (double)m_dFlickVectorX + (double)m_dFlickVectorY * (double)m_dFlickVectorY);
                     if (m_bIsTranslateEnabled && distance >= MinFlickVectorLength)
