@@ -103,8 +103,8 @@ namespace mivaVel.Behaviors
             double fScreenRatio = fDestWidth / fDestHeight;
 
             // estimate width
-            double fOriginalWidth = m_element.ActualWidth / m_originalScale.Y;
-            double fOriginalHeight = m_element.ActualHeight / m_originalScale.X;
+            double fOriginalWidth = m_element.ActualWidth / m_originalScale.X;
+            double fOriginalHeight = m_element.ActualHeight / m_originalScale.Y;
 
             // calculate scale ratio
             double fScaleRatio = Math.Min(fDestWidth / fOriginalWidth, fDestHeight / fOriginalHeight);
@@ -112,8 +112,8 @@ namespace mivaVel.Behaviors
             double fDestScaleX = fScaleRatio;
             double fDestScaleY = fScaleRatio;
 
-            fDestScaleX = fScaleRatio / m_originalScale.Y;
-            fDestScaleY = fScaleRatio / m_originalScale.X;
+            fDestScaleX = fScaleRatio / m_originalScale.X;
+            fDestScaleY = fScaleRatio / m_originalScale.Y;
 
             this.AssociatedObject.AnimateRotateScaleTranslate(dRotateAngle,
                                                           fDestScaleX,
