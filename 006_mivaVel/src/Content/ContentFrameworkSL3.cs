@@ -46,12 +46,6 @@ namespace mivaVel.Content
         /// </summary>
         private static Dictionary<object, ContentInfo> m_contents = new Dictionary<object, ContentInfo>();
 
-        /// <summary>
-        /// Shared per instance: a second Deserialize call before the first one completes replaces
-        /// the type that the first response will be read as.
-        /// </summary>
-        private Type deserializeType;
-
         public ContentFrameworkSL3()
         {
             // Application.Current.ToString() must contain a dot, or LastIndexOf returns -1 and
@@ -284,10 +278,12 @@ namespace mivaVel.Content
                 PlaySoundCBData cbData = e.UserState as PlaySoundCBData;
                 MediaElement audioPlayer = cbData.AudioPlayer;
                 var callback = cbData.Callback;
-                // A new handler is attached on every play, so reusing one MediaElement makes
-                // earlier callbacks and cleanups fire again each time that element ends.
-                audioPlayer.MediaEnded += (o, args) =>
+                // The handler removes itself when it runs, so a reused MediaElement only fires
+                // the cleanup and callback of the current play.
+                RoutedEventHandler mediaEndedHandler = null;
+                mediaEndedHandler = (o, args) =>
                 {
+                    audioPlayer.MediaEnded -= mediaEndedHandler;
                     cleanup.Cleanup();
 
                     if (callback != null)
@@ -295,6 +291,7 @@ namespace mivaVel.Content
                         callback();
                     }
                 };
+                audioPlayer.MediaEnded += mediaEndedHandler;
                 var fileName = cbData.FileName;
                 SetAudioStream(audioPlayer, fileName, e.Result, cleanup);
 
@@ -577,10 +574,9 @@ namespace mivaVel.Content
         #region Serialize/Deserialize
         public override void Deserialize(Type type, string fileName)
         {
-            deserializeType = type;
             WebClient wc = new WebClient();
             wc.OpenReadCompleted += new OpenReadCompletedEventHandler(Deserialize_OpenReadCompleted);
-            wc.OpenReadAsync(BuildUri(fileName), fileName);
+            wc.OpenReadAsync(BuildUri(fileName), type);
         }
 
         private void Deserialize_OpenReadCompleted(object sender, OpenReadCompletedEventArgs e)
@@ -595,10 +591,18 @@ namespace mivaVel.Content
             {
                 using (e.Result)
                 {
-                    XmlSerializer xs = new XmlSerializer(deserializeType);
-                    // A serializer failure here is thrown out of the completion handler, not
-                    // reported through OnLoaded.
-                    var result = xs.Deserialize(e.Result);
+                    object result;
+                    try
+                    {
+                        XmlSerializer xs = new XmlSerializer((Type)e.UserState);
+                        // A serializer failure here is reported through OnLoaded as the error.
+                        result = xs.Deserialize(e.Result);
+                    }
+                    catch (Exception ex)
+                    {
+                        OnLoaded(new ContentEventArgs(ex));
+                        return;
+                    }
 
                     OnLoaded(new ContentEventArgs(result, null, null, false));
                 } 
