@@ -5,6 +5,7 @@ using System.Xml.Serialization;
 using System.Globalization;
 using System.Collections.Generic;
 using System.Windows;
+using System.Threading;
 
 namespace mivaVel.Content
 {
@@ -84,12 +85,12 @@ namespace mivaVel.Content
                     }
                 }
 
-                // This decrement and the zero test are separate steps, not one atomic operation.
-                // Only the dictionary is locked.
-                m_ImagesToLoad--;
+                // The decrement is atomic and the zero test uses its result, so only one callback
+                // sees zero. Only the dictionary is locked.
+                int remaining = Interlocked.Decrement(ref m_ImagesToLoad);
                 // If nothing is subscribed when the last image arrives, the slots are not filled
                 // and the batch never completes later.
-                if (m_ImagesToLoad == 0 && Completed != null)
+                if (remaining == 0 && Completed != null)
                 {
                     for (i = 0; i < m_FNames.Length; i++)
                     {
