@@ -141,6 +141,12 @@ namespace mivaVel.Controls
         /// </summary>
         private static void AnimateCornerDockChange(UIElement element, CornerDock oldDock, CornerDock newDock)
         {
+            if (GetCornerDockState(element) == CornerDockState.CornerDockClosed)
+            {
+                ArrangeElement(element, newDock, CornerDockState.CornerDockClosed);
+                return;
+            }
+
             // The child is placed at its closed spot first. The translate below then pushes it
             // back to where it appeared, so that animating the translate to 0 moves it outward.
             ArrangeElement(element, oldDock, CornerDockState.CornerDockClosed);
