@@ -43,9 +43,12 @@ namespace mivaVel.Controls
 		{
 			e.TouchContact.Capture(this);
 
-			Children.Add(pressedShape);
-			pressedShape.Width = this.Width;
-			pressedShape.Height = this.Height;
+			if (!Children.Contains(pressedShape))
+			{
+				Children.Add(pressedShape);
+			}
+			pressedShape.Width = this.ActualWidth;
+			pressedShape.Height = this.ActualHeight;
 			SetLeft(pressedShape, 0);
 			SetTop(pressedShape, 0);
 
