@@ -89,7 +89,10 @@ namespace mivaVel.Controls
         public void Reset()
         {
             this.isOn = false;
-            this.Background = mBGOffBrush;
+            if (mBGOffBrush != null)
+            {
+                this.Background = mBGOffBrush;
+            }
         }
 
     }
