@@ -585,7 +585,7 @@ namespace mivaVel.Extensions
             // Get the image using a project resource file uri
             var src = new BitmapImage();
             // resource is appended as-is, so it must be a path relative to the application root.
-            src.UriSource = new Uri(@"pack://application:,,,/" + resource);
+            src.UriSource = new Uri(@"/" + resource, UriKind.Relative);
 
             return new ImageBrush
             {
