@@ -79,6 +79,7 @@ namespace mivaVel.Input
             m_rootControl = rootControl;
             m_touchDevices = new List<TouchDeviceBase>();
             m_mouseTouchDevice = new MouseTouchDevice(this);
+            m_mouseTouchDevice.IsEnabled = m_bIsMouseTouchEmulationEnabled;
             m_touchDevices.Add(m_mouseTouchDevice);
         }
 
