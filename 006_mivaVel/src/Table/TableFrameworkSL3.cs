@@ -303,9 +303,9 @@ namespace mivaVel.Table
                         e.Result.Close();
                     }
                     
-                    // Add throws if the filename is already present, which can happen when two
-                    // searches for one file overlap.
-                    mFileDictionary.Add(mFilename, mFullPath);
+                    // The entry is overwritten if the filename is already present, which can happen
+                    // when two searches for one file overlap.
+                    mFileDictionary[mFilename] = mFullPath;
                     localizedFileFound(mFullPath, mUserData);
                 }
                 else
@@ -321,7 +321,7 @@ namespace mivaVel.Table
                     {
                         // An empty entry records that no path had the file, so later lookups skip
                         // the network.
-                        mFileDictionary.Add(mFilename, String.Empty);
+                        mFileDictionary[mFilename] = String.Empty;
                     }
                 }
             }
