@@ -33,6 +33,7 @@ namespace mivaVel.Table
         /// Audio starts enabled; only EnableAudio and DisableAudio change it.
         /// </summary>
         private static bool m_AudioEnabled = true;
+        private static Action m_instructionCallback;
 
         #endregion
 
@@ -407,13 +408,10 @@ namespace mivaVel.Table
         public static void PlayInstruction(string instruction, Overlay.AudioMode audioMode, string audioContent,
                                             Action callback)
         {
-            // A new handler is added on every call and never removed, so earlier callbacks run
-            // again when later effects complete.
-            m_tableEffectControl.AllTableEffectsCompleted += (s, e) =>
-            {
-                if (callback != null)
-                    callback();
-            };
+            // A single handler is kept subscribed; it runs the latest callback once.
+            m_instructionCallback = callback;
+            m_tableEffectControl.AllTableEffectsCompleted -= OnAllTableEffectsCompleted;
+            m_tableEffectControl.AllTableEffectsCompleted += OnAllTableEffectsCompleted;
             m_tableEffectControl.PlayInstruction(instruction);
 
             // The sound plays whether or not audio is disabled, since m_AudioEnabled is not
@@ -423,6 +421,14 @@ namespace mivaVel.Table
                 var contentManager = new ContentManager();
                 contentManager.PlaySound(audioContent, mMediaElement, null);
             }
+        }
+
+        private static void OnAllTableEffectsCompleted(object sender, EventArgs e)
+        {
+            Action callback = m_instructionCallback;
+            m_instructionCallback = null;
+            if (callback != null)
+                callback();
         }
 
         /// <summary>
