@@ -55,7 +55,7 @@ namespace mivaVel
         public UIElement UIElement { get { return m_element; } }
         public RotateTransform RotateTransform { get { return m_rotateTransform; } }
         public ScaleTransform ScaleTransform { get { return m_scaleTransform; } }
-        public TranslateTransform TranslateTransform { get { return m_translateTransform; } set { m_translateTransform = value; } }
+        public TranslateTransform TranslateTransform { get { return m_translateTransform; } set { InteractiveTransform.Children[InteractiveTransform.Children.IndexOf(m_translateTransform)] = value; m_translateTransform = value; } }
         /// <summary>
         /// True while at least one storyboard started by an Animate method is tracked. Storyboards
         /// from the Build helpers are never tracked.
@@ -421,6 +421,8 @@ namespace mivaVel
             storyboard.Children.Add(translateXAnimation);
             storyboard.Children.Add(translateYAnimation);
 
+
+            storyboard.BeginTime = delay;
 
             // Snapping happens before the events, so listeners read the final angle and position.
             storyboard.Completed += delegate(object sender, EventArgs e)
