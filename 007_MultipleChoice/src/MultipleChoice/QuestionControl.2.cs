@@ -95,12 +95,14 @@ namespace MultipleChoice
         {
             m_FeedbackGrid.Children.Remove(answer);
 
-            // More than one child means an answer is still docked, assuming only image or text and
-            // answers share the grid.
-            if (m_FeedbackGrid.Children.Count > 1)
+            // Any docked answer still in the grid keeps the rotation stopped.
+            foreach (UIElement child in m_FeedbackGrid.Children)
             {
-                // We still have a submitted answer left
-                return;
+                if (child is DockedAnswerControl)
+                {
+                    // We still have a submitted answer left
+                    return;
+                }
             }
 
             // Reset spinning
@@ -116,8 +118,8 @@ namespace MultipleChoice
                 return;
             }
 
-            // Remove all answers except for the question/feedback control
-            m_FeedbackGrid.Children.RemoveWhere(child => !(child is FeedbackControl));
+            // Remove all docked answers, keeping the question image and text
+            m_FeedbackGrid.Children.RemoveWhere(child => child is DockedAnswerControl);
 
             // Reset spinning
             StopRotation = false;
