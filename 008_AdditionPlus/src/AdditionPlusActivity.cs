@@ -264,8 +264,17 @@ namespace AdditionPlus
                 if (xmlInstructions.Attribute(kAudioMode) != null)
                 {
                     // The mode name is matched ignoring case, so "speak" and "SPEAK" both parse. A
-                    // name that is not in AudioMode makes Enum.Parse throw.
-                    m_instructionAudioMode = (AudioMode)Enum.Parse(typeof(AudioMode), xmlInstructions.Attribute(kAudioMode).Value, true);
+                    // name that is not in AudioMode is reported through Loaded as the error.
+                    try
+                    {
+                        m_instructionAudioMode = (AudioMode)Enum.Parse(typeof(AudioMode), xmlInstructions.Attribute(kAudioMode).Value, true);
+                    }
+                    catch (ArgumentException ex)
+                    {
+                        if (Loaded != null)
+                            Loaded(this, new ContentEventArgs(ex));
+                        return;
+                    }
                     // In Speak mode the instruction text itself is the audio content, unless an
                     // "audioContent" attribute is given, which replaces it.
                     if (AudioMode.Speak == m_instructionAudioMode)
