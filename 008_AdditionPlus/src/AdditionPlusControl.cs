@@ -394,6 +394,12 @@ namespace AdditionPlus
 
             // An edge's answer text, and its question text on the top and bottom edges, are shown
             // only when that edge has denominations.
+            m_leftAnswerTextBlock.Visibility = Visibility.Collapsed;
+            m_bottomAnswerTextBlock.Visibility = Visibility.Collapsed;
+            m_rightAnswerTextBlock.Visibility = Visibility.Collapsed;
+            m_topAnswerTextBlock.Visibility = Visibility.Collapsed;
+            m_bottomQuestionTextBlock.Visibility = Visibility.Collapsed;
+            m_topQuestionTextBlock.Visibility = Visibility.Collapsed;
             if (m_question.LeftDenominationSet.Count > 0)
             {
                 this.AddDenominationsToPanel(m_question.LeftDenominationSet, m_leftDenominationPanel);
