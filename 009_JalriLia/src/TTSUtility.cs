@@ -239,9 +239,9 @@ namespace JalriLia
         {
             // The full-width yen sign is folded into "¥".
             currencyValue = currencyValue.Replace("￥", "¥");
-            // The Cyrillic "р" is folded into the Latin "p". This applies to the whole text, not
-            // only to currency tokens.
-            currencyValue = currencyValue.Replace("р", "p");
+            // The Cyrillic "р" is folded into the Latin "p" only where it follows a digit and is
+            // followed by a dot, as in a ruble amount.
+            currencyValue = Regex.Replace(currencyValue, @"(?<=[0-9])р(?=\.)", "p");
 
             return currencyValue;
         }
