@@ -342,9 +342,9 @@ namespace JalriLia
                 // Example: an image 100 wide and 200 tall gives a ratio of 0.5.
                 double ratio =  ActaulImageWidth / ActaulImageHeight;
 
-                // Continuing the example, a control width of 300 gives an image height of 300 *
-                // 0.5 = 150.
-                mainImage.Height = ControlWidth * ratio;
+                // Continuing the example, a control width of 300 gives an image height of 300 /
+                // 0.5 = 600.
+                mainImage.Height = ControlWidth / ratio;
             }
 
 
