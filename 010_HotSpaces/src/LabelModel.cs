@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -73,7 +74,7 @@ namespace HotSpaces
             if ( x == null || y == null )
                 return false;
 
-            m_Position = new Point( Double.Parse( x.Value ), Double.Parse( y.Value ) );
+            m_Position = new Point( Double.Parse( x.Value, CultureInfo.InvariantCulture ), Double.Parse( y.Value, CultureInfo.InvariantCulture ) );
 
             XAttribute audioMode = root.Attribute( AUDIOMODE );
 
