@@ -28,6 +28,7 @@ namespace Paint
 
 		private List<string> m_Backgrounds;
 		private int m_CurrentBackground;
+		private int m_BackgroundRequest;
 		private string m_InstructionsText;
 		private AudioMode m_InstructionsAudioMode;
 		private string m_InstructionsAudioContent;
@@ -111,6 +112,8 @@ namespace Paint
 
 		private void LoadActivity()
 		{
+			int request = ++m_BackgroundRequest;
+
 			//Load a solid black background if all backgrounds are loaded.
 			if ( m_Backgrounds.Count == m_CurrentBackground )
 			{
@@ -120,7 +123,11 @@ namespace Paint
 			{
 				//Load background and listen for callback.
 				ContentManager cm = new ContentManager();
-				cm.Loaded += new ContentEventHandler( Background_Loaded );
+				cm.Loaded += new ContentEventHandler( ( s, args ) =>
+				{
+					if ( request == m_BackgroundRequest )
+						Background_Loaded( s, args );
+				} );
 				cm.LoadImage( m_Backgrounds[m_CurrentBackground] );
 			}
 		}
@@ -149,8 +156,8 @@ namespace Paint
 		}
 
 		/// <summary>
-		/// Each load makes its own ContentManager, so a slow earlier load can finish after a newer
-		/// one and replace its background.
+		/// Each load makes its own ContentManager; only the most recent request reaches this
+		/// handler, so a slow earlier load does not replace a newer background.
 		/// </summary>
 		private void Background_Loaded( object sender, ContentEventArgs e )
 		{
