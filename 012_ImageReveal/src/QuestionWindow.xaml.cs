@@ -208,6 +208,14 @@ namespace ImageReveal
 
                 }
 
+                if ((currentQuestion.ImageQuestion && ImageQuestion.Source == null) ||
+                    (currentQuestion.ImageAnswer1 && AnswerImageA.Source == null) ||
+                    (currentQuestion.ImageAnswer2 && AnswerImageB.Source == null) ||
+                    (currentQuestion.ImageAnswer3 && AnswerImageC.Source == null))
+                {
+                    System.Windows.MessageBox.Show("You must choose an image.", "Error", MessageBoxButton.OK);
+                    return;
+                }
 
                 if (currentQuestion.ImageQuestion)
                 {
