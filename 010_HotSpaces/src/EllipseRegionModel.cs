@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -55,9 +56,9 @@ namespace HotSpaces
             if ( x == null || y == null || width == null || height == null )
                 return false;
 
-            // Double.Parse uses the current culture, so decimal separators depend on the machine.
-            m_Position = new Point( Double.Parse( x.Value ), Double.Parse( y.Value ) );
-            m_Size = new Size( Double.Parse( width.Value ), Double.Parse( height.Value ) );
+            // Parsed with the invariant culture, so the decimal separator is always a dot.
+            m_Position = new Point( Double.Parse( x.Value, CultureInfo.InvariantCulture ), Double.Parse( y.Value, CultureInfo.InvariantCulture ) );
+            m_Size = new Size( Double.Parse( width.Value, CultureInfo.InvariantCulture ), Double.Parse( height.Value, CultureInfo.InvariantCulture ) );
 
             return true;
         }

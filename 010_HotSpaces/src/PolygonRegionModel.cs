@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -60,7 +61,7 @@ namespace HotSpaces
             m_Position = new Point( double.MaxValue, double.MaxValue );
             for ( int i = 0; i < coordinateArray.Length / 2; i++ )
             {
-                Point point = new Point( Double.Parse( coordinateArray[ i * 2 ] ), Double.Parse( coordinateArray[ i*2 + 1 ] ) );
+                Point point = new Point( Double.Parse( coordinateArray[ i * 2 ], CultureInfo.InvariantCulture ), Double.Parse( coordinateArray[ i*2 + 1 ], CultureInfo.InvariantCulture ) );
 
                 if ( point.X < m_Position.X )
                     m_Position.X = point.X;

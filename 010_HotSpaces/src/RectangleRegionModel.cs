@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -55,10 +56,10 @@ namespace HotSpaces
             if ( x == null || y == null || width == null || height == null )
                 return false;
 
-            // Parsed with the current culture; non-numeric text throws rather than returning
+            // Parsed with the invariant culture; non-numeric text throws rather than returning
             // false.
-            m_Position = new Point( Double.Parse( x.Value ), Double.Parse( y.Value ) );
-            m_Size = new Size( Double.Parse( width.Value ), Double.Parse( height.Value ) );
+            m_Position = new Point( Double.Parse( x.Value, CultureInfo.InvariantCulture ), Double.Parse( y.Value, CultureInfo.InvariantCulture ) );
+            m_Size = new Size( Double.Parse( width.Value, CultureInfo.InvariantCulture ), Double.Parse( height.Value, CultureInfo.InvariantCulture ) );
 
             return true;
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using mivaVel.Extensions;
 using System.Xml.Linq;
 using System.Windows;
@@ -84,14 +85,14 @@ namespace HotSpots
             // Both coordinates must be present; otherwise the point stays at (0, 0).
             if (x != null && y != null)
             {
-                m_Start = new Point(Double.Parse(x.Value), Double.Parse(y.Value));
+                m_Start = new Point(Double.Parse(x.Value, CultureInfo.InvariantCulture), Double.Parse(y.Value, CultureInfo.InvariantCulture));
             }
 
             XAttribute xend = endBlock.Attribute(X);
             XAttribute yend = endBlock.Attribute(Y);
             if (xend != null && yend != null)
             {
-                m_End = new Point(Double.Parse(xend.Value), Double.Parse(yend.Value));
+                m_End = new Point(Double.Parse(xend.Value, CultureInfo.InvariantCulture), Double.Parse(yend.Value, CultureInfo.InvariantCulture));
             }
 
             XAttribute textA = startBlock.Attribute(TEXT);
