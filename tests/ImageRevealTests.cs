@@ -45,6 +45,8 @@ namespace Tests
 
             public string Saved(string file) { return File.ReadAllText(Path.Combine(Dir, "saved", "ImageReveal", file)); }
 
+            public string Errors { get { return host.Errors; } }
+
             public void Dispose() { host.Dispose(); }
         }
 
@@ -250,6 +252,31 @@ namespace Tests
                 Assert.Contains("Question=\"Which animal barks?\" Ans1=\"Dog\" Ans2=\"Cow\" Ans3=\"Hen\" ImageAns1=\"false\" ImageAns2=\"false\" ImageAns3=\"false\" CorrectAnswer=\"2\"", saved);
                 Assert.Contains("Question=\"Which one flies?\" Ans1=\"Bat\" Ans2=\"Bee\" Ans3=\"Bird\"", saved);
                 Assert.Contains("Question=\"Which is the wolf?\" Ans1=\"wolf.png\" Ans2=\"Owl\" Ans3=\"Cat\" ImageAns1=\"true\" ImageAns2=\"false\"", saved);
+            }
+        }
+
+        [Fact]
+        public void APictureAnswerTickedWithNoPictureChosenIsAskedFor()
+        {
+            using (var tool = new Tool())
+            {
+                tool.Tree();
+                tool.Tap("text=\"Questions\"");
+                tool.Tree();
+                tool.Tap("text=\"Animals\"");
+                tool.Tap("#cmdAddRow");
+                tool.Send("type TextQuestion Which is the wolf?");
+                tool.Send("type AnswerA Wolf");
+                tool.Send("type AnswerB Owl");
+                tool.Send("type AnswerC Cat");
+                tool.Tree();
+                tool.Tap("#CheckBox_ImageAnswer1");
+                tool.Tree();
+                tool.Tap("#AOption");
+                tool.Tree();
+                tool.Tap("#OKButton");
+                tool.Tree();
+                Assert.Contains("You must choose an image.", tool.Errors);
             }
         }
 

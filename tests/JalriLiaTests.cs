@@ -74,6 +74,8 @@ namespace Tests
                 TTSUtility.ReplaceCurrencyValuesWithTTSFriendlyString("", "Pay 12,50 € now"));
             Assert.Equal("1 ruble and 50 kopeks or 11 rubles and 50 kopeks",
                 TTSUtility.ReplaceCurrencyValuesWithTTSFriendlyString("", "1,50р. or 11,50р."));
+            // Only the ruble sign becomes a Latin p; the same Cyrillic letter in a word stays.
+            Assert.Equal("Сыр 1 ruble and 50 kopeks", TTSUtility.ReplaceCurrencyValuesWithTTSFriendlyString("", "Сыр 1,50р."));
         }
     }
 }
