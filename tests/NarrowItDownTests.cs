@@ -121,6 +121,14 @@ namespace Tests
             Drag(host, Card(tree, label), Line(Panels(tree)[panel], "GarbageCan"));
         }
 
+        /// <summary>A point on a can 40 px off its centre, away from the board, where the shadow of a card turned towards it never reaches.</summary>
+        static (int X, int Y) OnCan(string can)
+        {
+            var (x, y) = HostProcess.Centre(can);
+            double d = Math.Sqrt((x - 512) * (x - 512) + (y - 384) * (y - 384)) / 40;
+            return ((int)Math.Round(x + (x - 512) / d), (int)Math.Round(y + (y - 384) / d));
+        }
+
         /// <summary>Every player but the chooser ticks the others' discards and closes their can.</summary>
         static void CloseRound(HostProcess host, int chooser)
         {
@@ -131,10 +139,8 @@ namespace Tests
             tree = host.Tree();
             foreach (int i in others)
             {
-                // Tapped 40 px off its centre, away from the board, where the shadow of a card turned towards it never reaches.
-                var (x, y) = HostProcess.Centre(Line(Panels(tree)[i], "GarbageCan"));
-                double d = Math.Sqrt((x - 512) * (x - 512) + (y - 384) * (y - 384)) / 40;
-                host.Send($"tap {x + (x - 512) / d:0} {y + (y - 384) / d:0}");
+                var (x, y) = OnCan(Line(Panels(tree)[i], "GarbageCan"));
+                host.Send($"tap {x} {y}");
                 host.Send("wait 200");
             }
             host.Send("wait 2000");
@@ -252,6 +258,21 @@ namespace Tests
                 tree = host.Tree();
                 Assert.Equal(3, tree.Count(l => l.Contains("ImageCard")));
                 Assert.Single(Panels(tree)[asker], l => l.Contains("IndexedImage"));
+
+                // Two fingers held on the asker's can light it once, over the whole can.
+                tree = host.Tree();
+                string can = Line(Panels(tree)[asker], "GarbageCan");
+                var on = OnCan(can);
+                host.Send($"finger 1 down {on.X} {on.Y}");
+                host.Send($"finger 2 down {on.X} {on.Y}");
+                host.Send("wait 100");
+                tree = host.Tree();
+                int lit = tree.FindIndex(l => l.Contains("GarbageCan") && HostProcess.Bounds(l) == HostProcess.Bounds(can)) + 1;
+                Assert.Contains("Rectangle", tree[lit]);
+                Assert.Equal(HostProcess.Bounds(can), HostProcess.Bounds(tree[lit]));
+                Assert.DoesNotContain("Rectangle", tree[lit + 1]);
+                host.Send($"finger 1 up {on.X} {on.Y}");
+                host.Send($"finger 2 up {on.X} {on.Y}");
 
                 // One discard of four is a bad question: swept, and the chooser loses a star.
                 CloseRound(host, chooser);
