@@ -84,11 +84,13 @@ namespace mivaVel.Behaviors
 
                 UIElement parent = m_element.Parent as UIElement;
 
-                // Skips one event after reparenting so the old and new coordinate spaces are not
-                // mixed.
+                // Skips one event after reparenting and clears the baseline, so the old and new
+                // coordinate spaces are not mixed.
                 if (m_previousParent != null && parent != m_previousParent)
                 {
                     m_previousParent = parent;
+                    m_dPreviousPositionX = null;
+                    m_dPreviousPositionY = null;
                     parent = null;
                 }
 
@@ -147,6 +149,7 @@ namespace mivaVel.Behaviors
 
                 m_dPreviousPositionX = position.X;
                 m_dPreviousPositionY = position.Y;
+                m_previousParent = parent;
             }
         }
 
