@@ -196,9 +196,11 @@ namespace mivaVel.Table
                 {
                     soundPlayer.SetSource(stream);
                 }
-                // The stream is disposed only when playback ends; a new handler is added for each
-                // play.
-                soundPlayer.MediaEnded += delegate(object obj, RoutedEventArgs eargs) { cleanUp.Cleanup(); };
+                // The stream is disposed only when playback ends; the handler removes itself, so a
+                // reused player does not gather one handler per play.
+                RoutedEventHandler ended = null;
+                ended = delegate(object obj, RoutedEventArgs eargs) { soundPlayer.MediaEnded -= ended; cleanUp.Cleanup(); };
+                soundPlayer.MediaEnded += ended;
             }
         }
 
@@ -368,10 +370,13 @@ namespace mivaVel.Table
             {                
                 WaveMSS.WaveMediaStreamSource mss = new WaveMSS.WaveMediaStreamSource(audioStream);
                 cleanup.Add(mss);
-                soundPlayer.MediaEnded += 
+                RoutedEventHandler ended = null;
+                ended = 
                     delegate( object sender, RoutedEventArgs args) { 
+                        soundPlayer.MediaEnded -= ended;
                         cleanup.Cleanup(); 
                 } ;
+                soundPlayer.MediaEnded += ended;
                 soundPlayer.SetSource(mss);
             }
         }
