@@ -26,6 +26,7 @@ namespace HotSpaces
     {
         private List<ActivityModel> m_ActivityModels;
         private int m_CurrentActivity;
+        private int m_BackgroundRequest;
 
         private List<LabelControl> m_LabelControls;
         private List<RegionControl> m_RegionControls;
@@ -172,6 +173,8 @@ namespace HotSpaces
         /// </summary>
         private void LoadActivity()
         {
+            int request = ++m_BackgroundRequest;
+
             if ( m_CurrentActivity >= m_ActivityModels.Count )
             {
                 if ( m_ActivityModels.Count > 0 )
@@ -194,7 +197,13 @@ namespace HotSpaces
             if ( m_ActivityModels[ m_CurrentActivity ].Background != null )
             {
                 ContentManager backgroundContent = new ContentManager();
-                backgroundContent.Loaded += new ContentEventHandler( Background_Loaded );
+                // Only the most recent request reaches Background_Loaded, so a slow earlier load
+                // does not replace a newer background.
+                backgroundContent.Loaded += new ContentEventHandler( ( s, args ) =>
+                {
+                    if ( request == m_BackgroundRequest )
+                        Background_Loaded( s, args );
+                } );
                 backgroundContent.LoadImage( m_ActivityModels[ m_CurrentActivity ].Background );
             }
             else

@@ -34,6 +34,7 @@ namespace HotSpots
         /// </summary>
         private List<ActivityModel> m_ActivityModels;
         private int m_CurrentActivity;
+        private int m_BackgroundRequest;
         private List<LabelControl> m_LabelControls;
         private List<HotSpotControl> m_AnchorControls;
 
@@ -92,6 +93,8 @@ namespace HotSpots
 
         private void LoadActivity()
         {
+            int request = ++m_BackgroundRequest;
+
             // Past the last activity the table application closes; with no activities at all only
             // the background is shown, with no labels.
             if (m_CurrentActivity >= m_ActivityModels.Count)
@@ -110,7 +113,13 @@ namespace HotSpots
             if (m_ActivityModels[m_CurrentActivity].Background != null)
             {
                 ContentManager backgroundLoader = new ContentManager();
-                backgroundLoader.Loaded += new ContentEventHandler(Background_Loaded);
+                // Only the most recent request reaches Background_Loaded, so a slow earlier load
+                // does not replace a newer background.
+                backgroundLoader.Loaded += new ContentEventHandler((s, args) =>
+                {
+                    if (request == m_BackgroundRequest)
+                        Background_Loaded(s, args);
+                });
                 backgroundLoader.LoadImage(m_ActivityModels[m_CurrentActivity].Background);
             }
             else
