@@ -67,10 +67,10 @@ namespace mivaVel.Controls
             m_HorizontalRecovery = 1;
             m_VerticalRecovery = 1;
 
-            MinWidth = 1024;
-            MinHeight = 768;
-            MaxWidth = 1024;
-            MaxHeight = 768;
+            MinWidth = WIDTH;
+            MinHeight = HEIGHT;
+            MaxWidth = WIDTH;
+            MaxHeight = HEIGHT;
 
             m_ScaleTransform = new ScaleTransform();
             // Centred on the middle of the 1024x768 surface, so scaling grows or shrinks about the
@@ -93,8 +93,8 @@ namespace mivaVel.Controls
                 base.Children.Remove(m_MainCanvas);
             else
             {
-                this.m_MainCanvas.Width = ScaleTransform.ScaleX * 1024;
-                this.m_MainCanvas.Height = ScaleTransform.ScaleY * 768;
+                this.m_MainCanvas.Width = ScaleTransform.ScaleX * WIDTH;
+                this.m_MainCanvas.Height = ScaleTransform.ScaleY * HEIGHT;
             }
 
             BitmapImage bi = e.Content as BitmapImage;
@@ -122,8 +122,8 @@ namespace mivaVel.Controls
 
             SetValue(BackgroundProperty, new SolidColorBrush(Colors.White));
 
-            Width = ScaleTransform.ScaleX * 1024;
-            Height = ScaleTransform.ScaleY * 768;
+            Width = ScaleTransform.ScaleX * WIDTH;
+            Height = ScaleTransform.ScaleY * HEIGHT;
 
             // Uses the image's pixel size, so a background of another aspect ratio changes the
             // scale chosen.
@@ -170,8 +170,8 @@ namespace mivaVel.Controls
                 screenWidth = Display.GetScreenWidth();
                 screenHeight = Display.GetScreenHeight();
 
-                m_ScaleTransform.ScaleX = (double)Display.GetScreenWidth() / WIDTH;
-                m_ScaleTransform.ScaleY = (double)Display.GetScreenHeight() / HEIGHT;
+                m_ScaleTransform.ScaleX = Display.GetScreenWidth() / WIDTH;
+                m_ScaleTransform.ScaleY = Display.GetScreenHeight() / HEIGHT;
             }
             else
             {
@@ -191,7 +191,7 @@ namespace mivaVel.Controls
                 m_ScaleTransform.ScaleX = minscale;
                 // Rescales Y so the 768-high surface shows at the image's height; for a 1024x768
                 // image this equals minscale.
-                m_ScaleTransform.ScaleY = minscale * (screenHeight / 768.0);
+                m_ScaleTransform.ScaleY = minscale * (screenHeight / HEIGHT);
             }
 
            
