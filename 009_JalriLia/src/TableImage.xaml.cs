@@ -238,7 +238,7 @@ namespace JalriLia
             }
         }
 
-        private double ActaulImageHeight
+        private double ActualImageHeight
         {
             get
             {
@@ -246,7 +246,7 @@ namespace JalriLia
             }
         }
 
-        private double ActaulImageWidth
+        private double ActualImageWidth
         {
             get
             {
@@ -291,9 +291,9 @@ namespace JalriLia
 
             // If the control is larger than the image along the known dimensions, the image is
             // shown at its natural size. Otherwise it is scaled uniformly to fit.
-            if ((!double.IsNaN(ControlHeight) && ControlHeight > ActaulImageHeight && !double.IsNaN(ControlHeight) && ControlWidth > ActaulImageWidth) ||
-                (!double.IsNaN(ControlHeight) && ControlHeight > ActaulImageHeight && double.IsNaN(ControlWidth)) ||
-                (double.IsNaN(ControlHeight) && !double.IsNaN(ControlWidth) && ControlWidth > ActaulImageWidth))
+            if ((!double.IsNaN(ControlHeight) && ControlHeight > ActualImageHeight && !double.IsNaN(ControlHeight) && ControlWidth > ActualImageWidth) ||
+                (!double.IsNaN(ControlHeight) && ControlHeight > ActualImageHeight && double.IsNaN(ControlWidth)) ||
+                (double.IsNaN(ControlHeight) && !double.IsNaN(ControlWidth) && ControlWidth > ActualImageWidth))
             {
                 // Stretch.None keeps the image's own pixels, with no enlargement.
                 mainImage.Stretch = Stretch.None;
@@ -313,7 +313,7 @@ namespace JalriLia
 
                     // When both control dimensions are known, the image's longer side is bound to
                     // the matching control dimension; a square image is bound by width.
-                    if ((ActaulImageHeight > ActaulImageWidth))
+                    if ((ActualImageHeight > ActualImageWidth))
                     {
                         mainImage.Height = ControlHeight;
                     }
@@ -331,7 +331,7 @@ namespace JalriLia
 
                 }
             }
-            else if (ActaulImageWidth > ActaulImageHeight)
+            else if (ActualImageWidth > ActualImageHeight)
             {
                         // When only the control width is known and the image is wider than it is
                         // tall, the image takes that width.
@@ -340,7 +340,7 @@ namespace JalriLia
             else
             {
                 // Example: an image 100 wide and 200 tall gives a ratio of 0.5.
-                double ratio =  ActaulImageWidth / ActaulImageHeight;
+                double ratio =  ActualImageWidth / ActualImageHeight;
 
                 // Continuing the example, a control width of 300 gives an image height of 300 /
                 // 0.5 = 600.

@@ -16,7 +16,7 @@ namespace NarrowItDown.Controls
         BitmapImage[] mImages;
         string[] mLabels;
         mivaVel.Controls.RoundImageButton[] mButtons;
-        bool mbUserSimpleTouchButton;
+        bool mbUseSimpleTouchButton;
         static Brush labelForeground;
 
         public CircleActivityChooser(bool bUseSimpleTouchButton)
@@ -26,7 +26,7 @@ namespace NarrowItDown.Controls
             mCanvas.Width = Params.sParams.CircleActivityChooserSize;
             mCanvas.Height = Params.sParams.CircleActivityChooserSize;
 
-            mbUserSimpleTouchButton = bUseSimpleTouchButton;
+            mbUseSimpleTouchButton = bUseSimpleTouchButton;
 
             // The brush is static and created once, so a colour change in Params after the first
             // instance has no effect.
