@@ -260,7 +260,6 @@ namespace Tests
                 Assert.Single(Panels(tree)[asker], l => l.Contains("IndexedImage"));
 
                 // Two fingers held on the asker's can light it once, over the whole can.
-                tree = host.Tree();
                 string can = Line(Panels(tree)[asker], "GarbageCan");
                 var on = OnCan(can);
                 host.Send($"finger 1 down {on.X} {on.Y}");
