@@ -50,6 +50,19 @@ namespace Tests
             border.RemoveHandlerEx(evt, onBorder);
             text.RaiseEventEx(new RoutedEventArgsEx(evt));
             Assert.Equal(new[] { "text:TextBlock", "class:Border", "grid:Grid" }, log);
+
+            // An event registered Direct stays on its element; one handler on two elements, removed from one, stays on the other.
+            var direct = EventManagerEx.RegisterRoutedEvent("Tap", RoutingStrategy.Direct, typeof(RoutedEventHandlerEx), typeof(Border));
+            RoutedEventHandlerEx shared = Log(log, "shared");
+            grid.AddHandlerEx(direct, shared);
+            text.AddHandlerEx(direct, shared);
+            log.Clear();
+            text.RaiseEventEx(new RoutedEventArgsEx(direct));
+            Assert.Equal(new[] { "shared:TextBlock" }, log);
+            text.RemoveHandlerEx(direct, shared);
+            grid.RaiseEventEx(new RoutedEventArgsEx(direct));
+            text.RaiseEventEx(new RoutedEventArgsEx(direct));
+            Assert.Equal(new[] { "shared:TextBlock", "shared:Grid" }, log);
         }
 
         [Fact]

@@ -158,9 +158,8 @@ namespace BrataLio.Windows.Eventing
 
             if (coll != null)
             {
-                // Matches by handler only, not by element, so removal takes the first entry with
-                // this delegate even if it belongs to another element.
-                var entry = coll.GetFor(handler);
+                // Matches by element and handler, so the same delegate stays on other elements.
+                var entry = coll.GetFor(fe, handler);
                 if (entry != null)
                 {
                     coll.RemoveEntry(entry);

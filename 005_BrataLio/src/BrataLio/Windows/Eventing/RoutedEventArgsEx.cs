@@ -14,8 +14,8 @@ namespace BrataLio.Windows.Eventing
         RoutedEventEx _RoutedEvent;
         object _Source;
         /// <summary>
-        /// Routing uses this value, not the event's RoutingStrategy; callers must copy it over for
-        /// Direct events, else Bubble applies.
+        /// Routing uses this value; setting RoutedEvent copies the event's RoutingStrategy into it,
+        /// and a caller may still change it afterwards.
         /// </summary>
         RoutingStrategy _RoutingStrategy = RoutingStrategy.Bubble;
         #endregion
@@ -67,7 +67,7 @@ namespace BrataLio.Windows.Eventing
         public RoutedEventEx RoutedEvent
         {
             get { return _RoutedEvent; }
-            protected set { _RoutedEvent = value; }
+            protected set { _RoutedEvent = value; _RoutingStrategy = value.RoutingStrategy; }
         }
 
         /// <summary>

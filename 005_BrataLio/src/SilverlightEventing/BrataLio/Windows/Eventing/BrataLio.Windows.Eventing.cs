@@ -14,19 +14,19 @@ namespace SilverlightEventing.BrataLio.Windows.Eventing
 public class RoutedEventHandlerDataCollection : List<RoutedEventHandlerData>
 {
     /// <summary>
-    /// Get the <see cref="RoutedEventHandlerData"/> for the given Handler.
+    /// Get the <see cref="RoutedEventHandlerData"/> for the given Handler on the given element.
     /// </summary>
-    public RoutedEventHandlerData GetFor(System.Delegate handler)
+    public RoutedEventHandlerData GetFor(UIElement uielement, System.Delegate handler)
     {
-        // Null when no entry holds this handler; only the first match is returned, even if the
-        // same delegate was added for several elements.
+        // Null when no entry holds this handler for this element; only the first match is
+        // returned.
         RoutedEventHandlerData data = null;
 
         foreach (RoutedEventHandlerData d in this)
         {
             // Delegate equality compares target and method, so an equal delegate created anew
             // still matches.
-            if (d.Handler == handler)
+            if (d.UIElement == uielement && d.Handler == handler)
             {
                 data = d;
                 break;
