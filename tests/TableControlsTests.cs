@@ -90,6 +90,19 @@ namespace Tests
         }
 
         [Fact]
+        public void AVideoFileWithOnlySoundOpensAtTheSizeItWasGiven()
+        {
+            string dir = Files.Folder(("saved/TableControls/clip.wmv", Files.Wav(1000)));
+            using (var host = new HostProcess("TableControls", dir))
+            {
+                host.Send("wait 500");
+                Assert.Contains("DraggableVideo (750,60 200x150)", Line(host.Tree(), "DraggableVideo"));
+                Assert.DoesNotContain("Unhandled", host.Errors);
+            }
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
         public void DraggingFromTheClonerLeavesACopyWhereTheFingerLifts()
         {
             using (var host = Start())

@@ -165,8 +165,9 @@ namespace mivaVel.Controls
             Visibility = Visibility.Visible; 
             Width = 200;
             // Fixes the width at 200 and keeps the aspect ratio. For example, a 640x360 video
-            // gives a height of 112.5. A natural width of zero divides by zero.
-            Height = 200 * m_element.NaturalVideoHeight / m_element.NaturalVideoWidth;
+            // gives a height of 112. Media with no video track keeps the height it was given.
+            if (m_element.NaturalVideoWidth > 0)
+                Height = 200 * m_element.NaturalVideoHeight / m_element.NaturalVideoWidth;
         }
 
         private void OnMediaEnded(object sender, RoutedEventArgs e)
