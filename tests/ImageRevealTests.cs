@@ -246,6 +246,16 @@ namespace Tests
                 tool.Tree();
                 Assert.Contains("text=\"Cow\"", tool.Screen[tool.Screen.FindIndex(l => l.Contains("text=\"Which animal barks?\"")) + 2]);
 
+                // Cancel takes back a picture answer ticked and picked in the window.
+                tool.Tap("text=\"Which animal barks?\"", times: 2);
+                tool.Tree();
+                tool.Tap("#CheckBox_ImageAnswer1");
+                tool.Tree();
+                tool.Send("pick " + wolf);
+                edge = HostProcess.Bounds(tool.Line("#AnswerImageAButton"));
+                tool.Send(FormattableString.Invariant($"tap {edge.X - 0.5} {edge.Y + edge.H / 2}"));
+                tool.Tap("#CancelButton");
+
                 tool.Tap("#cmdSave");
                 tool.Tree(1000);
                 string saved = tool.Saved("Subject1.xml");

@@ -605,11 +605,10 @@ namespace ImageReveal
             {
                 lastMessage.AddAWindow(message);
             }
-            // A Closed handler is added on every call, so the chain advances once for each alert
-            // shown.
-            lastMessage.Closed += (s, e) =>
+            // Each alert moves the chain on to its own next alert when it closes.
+            message.Closed += (s, e) =>
             {
-                lastMessage = lastMessage.NextWindow;
+                lastMessage = message.NextWindow;
             };
         }
 

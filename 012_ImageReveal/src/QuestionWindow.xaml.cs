@@ -13,10 +13,11 @@ namespace ImageReveal
     public partial class QuestionWindow : ChildWindow
     {
         /// <summary>
-        /// Shared with the opener, so edits made through the checkbox and picker handlers change
-        /// the caller's question even when the window is cancelled.
+        /// Shared with the opener: the checkbox and picker handlers change the caller's question
+        /// at once, and Cancel puts back the values it had when the window opened.
         /// </summary>
         public Question currentQuestion;
+        private Question openedQuestion = new Question();
         private object opener;
         private bool hiddenImage;
 
@@ -36,6 +37,7 @@ namespace ImageReveal
             this.hiddenImage = isHiddenImage;
             this.opener = opener;
             currentQuestion = selectedQuestion;
+            CopyQuestion(currentQuestion, openedQuestion);
             ContentManager cm = new ContentManager();
 
             if (currentQuestion.ImageQuestion)
@@ -345,7 +347,14 @@ namespace ImageReveal
         /// </summary>
         private void CancelButton_Click(object sender, RoutedEventArgs e)
         {
+            CopyQuestion(openedQuestion, currentQuestion);
             this.DialogResult = false;
+        }
+
+        private static void CopyQuestion(Question from, Question to)
+        {
+            foreach (var property in typeof(Question).GetProperties())
+                property.SetValue(to, property.GetValue(from, null), null);
         }
 
         private void ChangeImage_Click(object sender, RoutedEventArgs e)
