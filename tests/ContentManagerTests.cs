@@ -44,9 +44,15 @@ namespace Tests
                     Assert.True(manager.Save(big, "big.bin"));
                     // A loaded object is saved under the new name with its own extension and bytes.
                     Assert.True(manager.Save(image, "copy"));
-                    Assert.True(dispatcher.RunUntil(() => savedCount == 2, 10000));
+                    // XML picked in the dialog is saved under its own file name.
+                    string notes = Path.Combine(dir, "notes.xml");
+                    File.WriteAllText(notes, "<notes><note>Owl</note></notes>");
+                    System.Windows.Controls.OpenFileDialog.Pick(notes);
+                    Assert.True(manager.Save(ContentManager.LoadXmlOpenFileDialog("XML (*.xml)|*.xml", false)[0]));
+                    Assert.True(dispatcher.RunUntil(() => savedCount == 3, 10000));
                     Assert.Equal(big, File.ReadAllBytes(Path.Combine(saved, "big.bin")));
                     Assert.Equal(picture, File.ReadAllBytes(Path.Combine(saved, "copy.png")));
+                    Assert.Equal(File.ReadAllBytes(notes), File.ReadAllBytes(Path.Combine(saved, "notes.xml")));
                 }
             }
             finally

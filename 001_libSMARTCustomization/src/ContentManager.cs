@@ -29,8 +29,8 @@ namespace libSMARTCustomization
         private static Dictionary<object, ContentInfo> m_contents = new Dictionary<object, ContentInfo>();
 
         /// <summary>
-        /// Returns 0 for content that was never registered. Text and XML read through the file
-        /// dialog are not registered, and neither is text loaded from the service.
+        /// Returns 0 for content that was never registered. Text read through the file dialog is
+        /// not registered, and neither is text loaded from the service.
         /// </summary>
         public static int GetByteSize(object content)
         {
@@ -180,11 +180,16 @@ namespace libSMARTCustomization
             {
                 foreach (FileInfo file in m_openFileDialog.Files)
                 {
-                    // XML and text picked here are returned as they are and are not added to the
-                    // registry. Saving them later goes through the fallback conversions in
-                    // Save(object).
+                    // As with the other dialogs, the document is registered under the picked
+                    // file's name, so Save(object) writes it back to that name.
                     Stream stream = file.OpenRead();                    
                     XDocument document = XDocument.Load(stream);
+                    BinaryReader reader = new BinaryReader(stream);
+                    stream.Position = 0;
+                    byte[] sourceBytes = reader.ReadBytes((int)stream.Length);
+                    ContentInfo info = new ContentInfo(
+                        document, file.Name, sourceBytes);
+                    m_contents.Add(document, info);
                     openedContent.Add(document);
                 }
             }
