@@ -209,6 +209,8 @@ namespace Tests
                 ("Media/a.png", Png.Bytes(200, 120)));
             using (var host = new HostProcess("Media", content))
             {
+                // The instruction, shown with the item, takes the touches until it has faded (about 3.2 s).
+                Table.Until(host, "DraggableImage", 10000);
                 host.Send("wait 3500");
                 (int X, int Y, int W, int H) Item() => HostProcess.Bounds(host.Tree().Single(l => l.Contains("DraggableImage")));
                 var start = Item();
